@@ -510,6 +510,16 @@ internal partial class MainCanvas : Canvas {
 	/******** 初期設定 ********/
 	public MainCanvas () {
 		TUWnd2.init ();
+		LoginID = new sbyte [15];
+		LoginPass = new sbyte [15];
+		Plugin = new sbyte [3];
+		initData ();
+	}
+
+	/// <summary>
+	/// The empty game state: the start-up and every new game begin from here.
+	/// </summary>
+	public void initData () {
 		m_sba = new sbyte [15];
 		m_swa = new short [6];
 		m_sdwa = new int [20];
@@ -535,9 +545,6 @@ internal partial class MainCanvas : Canvas {
 		Signal.resize (0);
 		Bunki.init (256);
 		BuyTrainClr = new int [47];
-		LoginID = new sbyte [15];
-		LoginPass = new sbyte [15];
-		Plugin = new sbyte [3];
 	}
 
 	public unsafe void getPostHed (ref J_String a, sbyte* apl, sbyte* cmd, J_String prm) {
@@ -1474,7 +1481,7 @@ internal partial class MainCanvas : Canvas {
 		}
 		if (m_bMouseMove != 0) {
 			m_bMouseMove = 0;
-			if (TUWnd2.cmdSet (iWnd, m_iMouseY, m_iMouseX) != 0) {
+			if (TUWnd2.cmdSet (iWnd, m_iMouseY, m_iMouseX)) {
 				repaint ();
 			}
 		}
@@ -1600,10 +1607,10 @@ internal partial class MainCanvas : Canvas {
 		}
 		if (m_bMouseMove != 0) {
 			m_bMouseMove = 0;
-			if (iWnd != 0 && TUWnd2.cmdSet (iWnd, m_iMouseY, m_iMouseX) != 0) {
+			if (iWnd != 0 && TUWnd2.cmdSet (iWnd, m_iMouseY, m_iMouseX)) {
 				repaint ();
 			}
-			if (TUWnd2.cmdSet (m_iWndYesNo, m_iMouseY, m_iMouseX) != 0) {
+			if (TUWnd2.cmdSet (m_iWndYesNo, m_iMouseY, m_iMouseX)) {
 				repaint ();
 			}
 		}
@@ -1629,7 +1636,7 @@ internal partial class MainCanvas : Canvas {
 			if (m_iYesNoY == 0) {
 				TUWnd.swapTextColor (m_iWndYesNo, TUWnd2.m_ia2Pos [m_iWndYesNo]);
 			} else {
-				TUWnd.swapTextColor (iWnd, m_iYesNoY + 3);
+				TUWnd.swapTextColor (iWnd, m_iYesNoY + pn);
 				TUWnd.setTextFC (m_iWndYesNo, 1 - TUWnd2.m_ia2Pos [m_iWndYesNo], 0xFFFFFF);
 				if (bSub != 0) {
 					m_iYesNoY = 0;
@@ -3504,10 +3511,10 @@ internal partial class MainCanvas : Canvas {
 		}
 		a = d;
 		for (j = 0;j < Antenna.size ();j++) {
-			if (Antenna.isValid (j) == 0) {
+			if (!Antenna.isValid (j)) {
 				continue;
 			}
-			if (Antenna.isElevated (j) != 0) {
+			if (Antenna.isElevated (j)) {
 				continue;
 			}
 			y = getPYfromRY (Antenna.m_y [j]);
@@ -3546,10 +3553,10 @@ internal partial class MainCanvas : Canvas {
 		}
 		m_tug.setColor (0xFFFFCC);
 		for (j = 0;j < Antenna.size ();j++) {
-			if (Antenna.isValid (j) == 0) {
+			if (!Antenna.isValid (j)) {
 				continue;
 			}
-			if (Antenna.isElevated (j) == 0) {
+			if (!Antenna.isElevated (j)) {
 				continue;
 			}
 			y = getPYfromRY (Antenna.m_y [j]);
@@ -3740,7 +3747,7 @@ internal partial class MainCanvas : Canvas {
 			d++;
 		}
 		for (i = 0;i < FoBuild.size ();i++) {
-			if (FoBuild.isValid (i) == 0) continue;
+			if (!FoBuild.isValid (i)) continue;
 			if (FoBuild.m_my [i] < mr || FoBuild.m_my [i] > mt || FoBuild.m_mx [i] < ms || FoBuild.m_mx [i] > mf) continue;
 			ia = Rail.getFoBuildRYX (i);
 			tfmH = new Transform ();
@@ -4406,7 +4413,7 @@ internal partial class MainCanvas : Canvas {
 				if (c < 0) {
 					continue;
 				}
-				if (FoBuild.isValid (c) == 0) {
+				if (!FoBuild.isValid (c)) {
 					setMapIdx (b, a, -1);
 					addFund (-1000);
 				}

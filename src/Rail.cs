@@ -132,7 +132,7 @@ internal class Rail
         int wi = 0;
         while (wi < FoBuild.size())
         {
-            if (FoBuild.isValid(wi) != 0)
+            if (FoBuild.isValid(wi))
             {
                 // Platform tiles on the old segment are looked up again by cell, as they may now
                 // lie on the new segment.
@@ -510,7 +510,7 @@ internal class Rail
         int wi = FoBuild.size() - 1;
         while (wi >= 0)
         {
-            if (FoBuild.isValid(wi) != 0)
+            if (FoBuild.isValid(wi))
             {
                 if (FoBuild.m_fo[wi] == fo)
                 {

@@ -159,6 +159,7 @@ internal class Canvas : Control {
 			f.CancelButton = cancel;
 			tb.SelectAll ();
 			DialogResult r = f.ShowDialog (FindForm ());
+			Focus ();
 			// The keys of the dialog are not the game's.
 			m_iKey = 0;
 			m_iKeyLatch = 0;

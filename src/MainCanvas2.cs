@@ -73,13 +73,13 @@ internal partial class MainCanvas {
 		m_iWndTitleHajime = addMenu (16384, -1, new string[] {"New game", "Continue", "Continue autosave"});
 		m_iWndTitleSonotaA = addMenu (16384, -1, new string[] {"Log in", "Back"});
 		m_iWndTitleSonotaB = addMenu (16384, -1, new string[] {"Ranking", "Log out", "Back"});
-		m_iWndTitleLogin = TUWnd2.add (16384 | 4096 | f | 42, centreX (138), 42 | f, 138 | f, 0x224466);
+		m_iWndTitleLogin = TUWnd2.add (16384 | 4096 | f | 42, centreX (168), 30 | f, 168 | f, 0x224466);
 		TUWnd2.addText (m_iWndTitleLogin, 3 | f, 6 | f, 0xFFFFFF, 0x224466, new J_String ("ID"));
 		TUWnd2.addText (m_iWndTitleLogin, 15 | f, 6 | f, 0xFFFFFF, 0x224466, new J_String ("Password"));
-		TUWnd2.addText (m_iWndTitleLogin, 3 | f, 54 | f, 0xFFFFFF, -1, new J_String (":"));
-		TUWnd2.addText (m_iWndTitleLogin, 15 | f, 54 | f, 0xFFFFFF, -1, new J_String (":"));
-		TUWnd2.addText (m_iWndTitleLogin, 3 | f, 66 | f, 0xFFFFFF, -1, new J_String ("               "));
-		TUWnd2.addText (m_iWndTitleLogin, 15 | f, 66 | f, 0xFFFFFF, -1, new J_String ("               "));
+		TUWnd2.addText (m_iWndTitleLogin, 3 | f, 60 | f, 0xFFFFFF, -1, new J_String (":"));
+		TUWnd2.addText (m_iWndTitleLogin, 15 | f, 60 | f, 0xFFFFFF, -1, new J_String (":"));
+		TUWnd2.addText (m_iWndTitleLogin, 3 | f, 72 | f, 0xFFFFFF, -1, new J_String ("               "));
+		TUWnd2.addText (m_iWndTitleLogin, 15 | f, 72 | f, 0xFFFFFF, -1, new J_String ("               "));
 		m_iWndYesNo = addWnd (0, centreX (66), 0x224466, new string[] {"Yes"});
 		TUWnd2.addText (m_iWndYesNo, 3 | f, 36 | f, 0xFFFFFF, 0x224466, new J_String ("No"));
 		TUWnd2.m_iaVV [m_iWndYesNo] = 66 | f;
@@ -310,8 +310,6 @@ internal partial class MainCanvas {
 				processIMEEvent ((sbyte*) p);
 			}
 		}
-		m_iKey = 0;
-		m_iKeyLatch = 0;
 		repaint ();
 	}
 

@@ -125,7 +125,9 @@ internal partial class MainCanvas {
 		TUWnd2.m_iaVV [m_iWndRank] = 480;
 		m_iWndEntryMain = addWnd (16384 | 4096 | f | 42, -1, 0x224466, new string[] {"Nickname", "", "Score", new string (' ', 18)});
 		m_iWndEntryCmd = addMenu (16384 | f | 12, -1, new string[] {"Nickname", "Send", "Cancel"});
-		m_iWndRankResultMain = addWnd (12 | f, -1, 0x224466, new string[] {"Ranking", "", "", "", "", "", "", "", "", "", new string (' ', 28)});
+		m_iWndRankResultMain = addWnd (0, 0, 0x224488, new string[] {"Ranking", "", "", "", "", "", "", "", "", "", new string (' ', 28)});
+		TUWnd2.m_iaVW [m_iWndRankResultMain] = 480;
+		TUWnd2.m_iaVV [m_iWndRankResultMain] = 480;
 		m_iWndRankResultCmd = addMenu (16384 | f | 84, -1, new string[] {"Back"});
 		resizeWnd ();
 	}

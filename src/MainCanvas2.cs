@@ -22,6 +22,8 @@ internal partial class MainCanvas {
 		TUW_Text.m_tug = m_tug;
 		TUWnd.m_tug = m_tug;
 		initKey ();
+		// The fonts are the canvas's own: a new canvas sizes them again.
+		DJFont.m_iScr = 0;
 		initFont ();
 		m_sNickName = new J_String ();
 		m_dwCount = Module1.timeGetTime ();

@@ -26,6 +26,9 @@ internal class Heisoku {
 		int fo=0;
 		
 		var ri=Rail.searchIndexM(my,mx);
+		if(ri<0) {
+			return -1;
+		}
 		i=Station.addFoBuild(Rail.searchConnectAndOwnM(my,mx),my,mx,Rail.getZ_MYX(ri,my,mx));
 		if(i<0) {
 			return i;

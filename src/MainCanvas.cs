@@ -543,6 +543,7 @@ internal partial class MainCanvas : Canvas {
 		Building.resize (0);
 		Heisoku.resize (0);
 		Signal.resize (0);
+		Bunki.resize (0);
 		Bunki.init (256);
 		BuyTrainClr = new int [47];
 	}
@@ -2121,13 +2122,13 @@ internal partial class MainCanvas : Canvas {
 		if (m_iFY % 100 == 0 && m_iFX % 100 == 0) {
 			if (abs (ny) + abs (nx) == 2) {
 				if (nx == 0) {
-					if (d > 90 && d < 270) {
+					if (d > 4 && d < 12) {
 						nx = -1;
 					} else {
 						nx = 1;
 					}
 				} else {
-					if (d < 180) {
+					if (d < 8) {
 						ny = 1;
 					} else {
 						ny = -1;

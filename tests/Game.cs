@@ -8,6 +8,9 @@ using Xunit;
 /// </summary>
 internal static class Game {
 	public static MainCanvas canvas () {
+		System.Array.Clear (MainCanvas.m_sbaKey, 0, 19);
+		System.Array.Clear (MainCanvas.m_swaKey, 0, 19);
+		MainCanvas.m_b2IME = 0;
 		MainCanvas c = new MainCanvas ();
 		c.Size = new Size (480, 480);
 		c.start ();

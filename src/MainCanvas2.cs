@@ -397,6 +397,7 @@ internal partial class MainCanvas {
 			newGame ();
 		} else if (r == 2 || r == 3) {
 			if (loadGame ((r - 2) * 2) == 0) {
+				setState (2);
 				putMsg (new J_String ("No saved game"), 3000);
 			}
 		} else if (r < 0) {
@@ -600,11 +601,13 @@ internal partial class MainCanvas {
 		MTP[] mtpa = getSaveAry ();
 		int i;
 		try {
-			DataOutputStream dos = new DataOutputStream (new FileStream ("save" + n + ".dat", FileMode.Create));
-			for (i = 0;i < mtpa.Length;i++) {
-				SPWrite (dos, mtpa [i]);
+			using (FileStream fs = new FileStream ("save" + n + ".dat", FileMode.Create)) {
+				DataOutputStream dos = new DataOutputStream (fs);
+				for (i = 0;i < mtpa.Length;i++) {
+					SPWrite (dos, mtpa [i]);
+				}
+				dos.flush ();
 			}
-			dos.close ();
 		} catch (Exception) {
 			return 0;
 		}
@@ -624,11 +627,12 @@ internal partial class MainCanvas {
 		initData ();
 		mtpa = getSaveAry ();
 		try {
-			DataInputStream dis = new DataInputStream (new FileStream ("save" + n + ".dat", FileMode.Open, FileAccess.Read));
-			for (i = 0;i < mtpa.Length;i++) {
-				SPRead (dis, mtpa [i]);
+			using (FileStream fs = new FileStream ("save" + n + ".dat", FileMode.Open, FileAccess.Read)) {
+				DataInputStream dis = new DataInputStream (fs);
+				for (i = 0;i < mtpa.Length;i++) {
+					SPRead (dis, mtpa [i]);
+				}
 			}
-			dis.close ();
 		} catch (Exception) {
 			initData ();
 			return 0;
@@ -986,6 +990,8 @@ internal partial class MainCanvas {
 			} else if (m_iCmdNow == 13) {
 				sellTochi ();
 			} else {
+				// sellTrain keeps the train's blocks: they are freed first.
+				Train.setNonPlacement (Train.toIndex (m_iTrainS + m_iTrainC));
 				sellTrain (Train.toIndex (m_iTrainS + m_iTrainC));
 				putTrainList ();
 			}

@@ -69,6 +69,7 @@ internal partial class MainCanvas {
 
 	public void createWnd () {
 		int f = 8192;
+		string b13 = new string (' ', 13), b23 = new string (' ', 23);
 		m_iWndBG = TUWnd2.add (0, 0, 480, 480, 0x224488);
 		m_iWndTitleBG = addWnd (120, -1, -1, new string[] {"Train Simulation"});
 		m_iWndTitleMenu = addMenu (16384, -1, new string[] {"Start", "Other"});
@@ -106,10 +107,9 @@ internal partial class MainCanvas {
 		m_iWndCFCBalance = addMenu (48 | f, 72 | f, new string[] {"Off", "Funds", "Day", "Month", "Year"});
 		m_iWndCFCFont = addMenu (48 | f, 72 | f, new string[] {"Normal", "Small", "Tiny"});
 		m_iWndCFCEtc = addMenu (48 | f, 72 | f, new string[] {"Pause", "Autosave", "Save", "Save to server", "Title"});
-		m_iWndTrainList = addMenu (36 | f, 132 | f, new string[] {"", "", "", "", "", "", "", ""});
-		TUWnd2.m_iaVV [m_iWndTrainList] = 90 | f;
+		m_iWndTrainList = addMenu (36 | f, 132 | f, new string[] {b13, b13, b13, b13, b13, b13, b13, b13});
 		m_iWndTrainCmd = addMenu (60 | f, 144 | f, new string[] {"Buy", "Place", "Info", "Sell"});
-		m_iWndBuyTrain = addWnd (16384 | 4096 | f | 36, centreX (150), 0x224466, new string[] {"", "", "", new string (' ', 23)});
+		m_iWndBuyTrain = addWnd (16384 | 4096 | f | 36, centreX (150), 0x224466, new string[] {b23, b23, b23, b23});
 		m_iWndTrainState = addWnd (36 | f, 0, 0x000000, new string[] {"", "", "", "", new string (' ', 22)});
 		m_iWndTrainStateB = addWnd (36 | f, 16384 | 4096 | f | 0, 0x000000, new string[] {"Running"});
 		m_iWndTrainStateC = addWnd (36 | f, 16384 | 4096 | f | 0, 0x000000, new string[] {new string (' ', 18)});

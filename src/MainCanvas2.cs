@@ -269,7 +269,7 @@ internal partial class MainCanvas {
 			stateEntry ();
 			break;
 		case 14:
-			if (checkYesNoKey (0, 0) != 0) {
+			if (m_sbaKey [4] == 1 || isMouseClickL () != 0) {
 				setState (2);
 			}
 			break;
@@ -479,8 +479,13 @@ internal partial class MainCanvas {
 	}
 
 	public void stateGameEnd () {
-		int r = checkYesNoKey (0, 0);
-		if (r == 1 && m_la [4] < m_la [1] + m_la [3]) {
+		int r;
+		if (m_bYesNo == 0) {
+			r = m_sbaKey [4] == 1 || isMouseClickL () != 0 ? 2 : 0;
+		} else {
+			r = checkYesNoKey (0, 0);
+		}
+		if (r == 1) {
 			TUWnd.setString (m_iWndEntryMain, 3, new J_String ((m_la [1] + m_la [3]).ToString ()));
 			setState (13);
 		} else if (r != 0) {
@@ -1405,7 +1410,7 @@ internal partial class MainCanvas {
 	public void putCoordinateR () {
 		string s = "Y " + m_sdwa [15] / 100.0 + " X " + m_sdwa [16] / 100.0;
 		if (m_iFY != -1) {
-			s += "  Cost " + (m_iFT >= 100 && m_iFT == 101 ? m_sqwCost * 95 / 100 : m_sqwCost);
+			s += "  Cost " + (m_iFT == 101 ? m_sqwCost * 95 / 100 : m_sqwCost);
 		}
 		TUWnd.setString (m_iWndCoordinateR, 0, new J_String (s));
 		TUWnd2.put (m_iWndCoordinateR);

@@ -1284,6 +1284,9 @@ internal partial class MainCanvas {
 			return;
 		}
 		TUWnd.setString (iWnd, 0, Station.getName (st));
+		// The figures stand under the name window they belong to.
+		TUWnd.m_iaY [m_iWndStationState] = TUWnd.m_iaY [iWnd] + TUWnd.m_iaW [iWnd];
+		TUWnd.m_iaX [m_iWndStationState] = TUWnd.m_iaX [iWnd];
 		TUWnd.setString (m_iWndStationState, 0, new J_String ("This month " + Station.m_PTM [st]));
 		TUWnd.setString (m_iWndStationState, 1, new J_String ("Last month " + Station.m_PLM [st]));
 		TUWnd.setString (m_iWndStationState, 2, new J_String ("To homes " + Station.m_PDO [st]));

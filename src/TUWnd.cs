@@ -123,12 +123,8 @@ internal class TUWnd {
 		}
 		setString (n, i, s);
 		int len = s == null ? 0 : s.getBytes ().Length;
-		if (TUW_Text2.m_iaVV != null) {
-			TUW_Text2.m_iaVV [t] = System.Math.Min (len * 6, 4095) | 8192;
-			TUW_Text2._wm_size_main (t);
-		} else {
-			TUW_Text.m_iaV [t] = len * TUW_Text2.m_iFont / 2;
-		}
+		TUW_Text2.m_iaVV [t] = System.Math.Min (len * 6, 4095) | 8192;
+		TUW_Text2._wm_size_main (t);
 	}
 
 	public static void setTextFC (int n, int i, int fc) {

@@ -229,7 +229,7 @@ internal class Bunki {
 	public static int searchIndexM(int my,int mx) {
 		int i=0;
 		for(i=0;i<size();i++) {
-			if(m_my[i]==my && m_mx[i]==mx) {
+			if(m_y[i]!=-1 && m_my[i]==my && m_mx[i]==mx) {
 				return i;
 			}
 		}

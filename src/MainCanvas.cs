@@ -1667,7 +1667,7 @@ internal partial class MainCanvas : Canvas {
 		int w;
 		y = m_swa [4];
 		x = m_swa [5];
-		int st = Station.addStBuild (y, x);
+		int st = getMapTyp (y, x) == 4 || getMapTyp (y, x) == 8 ? -1 : Station.addStBuild (y, x);
 		if (st == -1) {
 			return -1;
 		}
@@ -2109,10 +2109,10 @@ internal partial class MainCanvas : Canvas {
 		int[] ia2 = null;
 		int p1;
 		ia = null;
+		m_sqwCost = 0;
 		if (d < 0) {
 			return;
 		}
-		m_sqwCost = 0;
 		d = TUJLib.getAngle16from360 (d);
 		ny = getVY (d);
 		nx = getVX (d);
@@ -3182,6 +3182,9 @@ internal partial class MainCanvas : Canvas {
 		case 11:
 			TUWnd2.put (m_iWndEntryMain);
 			TUWnd2.put (m_iWndEntryCmd);
+			if (m_iMsgWait != 0) {
+				TUWnd2.put (m_iWndMsg);
+			}
 			break;
 		case 12:
 			putMap (g);

@@ -255,6 +255,10 @@ internal partial class MainCanvas {
 			break;
 		case 11:
 			stateGame (ms);
+			// The clock repaints only while it runs: a confirm or cancel shows its result at once.
+			if (m_sbaKey [4] == 1 || m_sbaKey [5] == 1 || m_iMouseL == -1 || m_iMouseR == 1) {
+				repaint ();
+			}
 			if (m_iState == 11 && m_b2IME == 0) {
 				nextFrame (ms * 60);
 				if (m_la [0] >= 165542400000L) {
@@ -972,7 +976,6 @@ internal partial class MainCanvas {
 				if (m_iYesNoY != 0) {
 					TUWnd.swapTextColor (m_iWndBuyTrain, m_iYesNoY + 3);
 					TUWnd.setTextFC (m_iWndYesNo, 1 - TUWnd2.m_ia2Pos [m_iWndYesNo], 0xFFFFFF);
-					TUWnd.swapTextColor (m_iWndYesNo, TUWnd2.m_ia2Pos [m_iWndYesNo]);
 					m_iYesNoY = 0;
 				}
 				if (r == 1 && buyTrain () == 0) {

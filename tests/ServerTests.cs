@@ -161,6 +161,10 @@ public class ServerTests {
 		pick (c, c.m_iWndEntryCmd, 1);
 		Assert.Equal (13, c.m_iState);
 		Assert.Equal ("Log in first", text (c.m_iWndMsg, 0));
+		// It shows on the entry screen, over a frame cleared white.
+		System.Drawing.Graphics.FromImage (c.m_g.m_bmp).Clear (System.Drawing.Color.White);
+		c.paint (c.m_g);
+		Assert.Equal (0, c.m_g.m_bmp.GetPixel (1, TUWnd.m_iaY [c.m_iWndMsg] + 1).ToArgb () & 0xFFFFFF);
 		pick (c, c.m_iWndEntryCmd, 2);
 		Assert.Equal (14, c.m_iState);
 		c.paint (c.m_g);

@@ -66,6 +66,32 @@ public class StationTests {
 	}
 
 	[Fact]
+	public void StationOnTrackOrOnAStationIsRefusedWithAMessage () {
+		int y, x;
+		MainCanvas c = newGame (out y, out x);
+		layTrack (c);
+		// Cmd > Station > Build station on the track's last cell (y, x + 3).
+		keys (c, Esc, Esc, Enter, Down, Enter, Enter, Left);
+		Assert.Equal (5, c.m_iCmdNow);
+		long f = c.m_la [1];
+		keys (c, Enter);
+		Assert.Equal ("Cannot do that here", TUW_Text.m_sa [TUWnd.getText (c.m_iWndMsg, 0)].ToString ());
+		Assert.Equal (f, c.m_la [1]);
+		Assert.Equal (4, c.getMapTyp (y, x + 3));
+		Assert.Equal (0, validStations ());
+		// Past its end it builds; a second one on the same cell is refused.
+		keys (c, Right, Enter);
+		Assert.Equal (8, c.getMapTyp (y, x + 4));
+		f = c.m_la [1];
+		c.m_iMsgWait = 0;
+		keys (c, Enter);
+		Assert.True (c.m_iMsgWait > 0);
+		Assert.Equal (f, c.m_la [1]);
+		Assert.Equal (1, validStations ());
+		Assert.Equal (1, StBuild.size ());
+	}
+
+	[Fact]
 	public unsafe void RenameThroughTheTextInputStoresAndShowsTheName () {
 		int y, x;
 		MainCanvas c = newGame (out y, out x);

@@ -73,6 +73,10 @@ public class TrackTests {
 		Assert.Equal (new string[] {$"0/{ry},{rx}-0/{ry},{rx + 400}"}, rails ());
 		Assert.Equal (1, Heisoku.isValid (Rail.m_iHS [0]));
 		Assert.Equal (4, c.getMapTyp (y, x + 3));
+		// A confirm on the new start itself builds and charges nothing.
+		keys (c, Enter);
+		Assert.Equal (f - cost, c.m_la [1]);
+		Assert.Equal (0, c.m_sqwCost);
 		// The next confirm builds on from the end: a new segment in the same block, no point.
 		keys (c, Up, Right, Right, Enter);
 		Assert.Equal (new string[] {$"0/{ry},{rx}-0/{ry},{rx + 400}", $"0/{ry},{rx + 400}-0/{ry + 50},{rx + 500}"}, rails ());
@@ -155,6 +159,16 @@ public class TrackTests {
 		}
 		keys (c, Esc);
 		Assert.Equal (0, c.m_bPointDia);
+		// Remove track on that cell takes the point: its timetable is gone too.
+		keys (c, Esc, Enter, Enter, Up, Up, Enter, Enter, Enter);
+		Assert.Equal (2, c.m_iCmdNow);
+		Assert.Equal (0, Bunki.isValid (n));
+		keys (c, Esc, Enter, Enter, Down, Down, Enter);
+		Assert.Equal (4, c.m_iCmdNow);
+		c.m_iMsgWait = 0;
+		keys (c, Enter);
+		Assert.Equal (0, c.m_bPointDia);
+		Assert.Equal ("No junction here", TUW_Text.m_sa [TUWnd.getText (c.m_iWndMsg, 0)].ToString ().TrimEnd ());
 	}
 
 	[Fact]

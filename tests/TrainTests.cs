@@ -134,6 +134,11 @@ public class TrainTests {
 		Assert.Equal ("1 not bought", Play.row (c.m_iWndTrainList, 0));
 		Assert.Equal ("Not enough money", Play.row (c.m_iWndMsg, 0));
 		Assert.True (c.m_iMsgWait > 0);
+		// The next prompt lights Yes alone, as Enter takes it.
+		Play.keys (c, Play.Ok);
+		Play.menu (c, c.m_iWndTrainCmd, 0);
+		int yes = TUWnd.getText (c.m_iWndYesNo, 0), no = TUWnd.getText (c.m_iWndYesNo, 1);
+		Assert.Equal (new int[] {0xFFFFFF, 0x224466}, new int[] {TUW_Text.m_iaBC [yes], TUW_Text.m_iaBC [no]});
 	}
 
 	[Fact]

@@ -423,6 +423,7 @@ internal partial class MainCanvas {
 		int r = checkWndKey (m_iWndTitleSonotaB);
 		if (r == 1) {
 			loadRanking ();
+			repaint ();
 		} else if (r == 2) {
 			m_bLogin = 0;
 			setState (4);
@@ -515,6 +516,7 @@ internal partial class MainCanvas {
 			} else {
 				loadRanking ();
 			}
+			repaint ();
 		} else if (r != 0) {
 			setState (14);
 		}

@@ -44,6 +44,25 @@ public class ServerTests {
 		Assert.Equal (0, MainCanvas.m_b2IME);
 	}
 
+	static int m_iRepaints;
+
+	/// <summary>
+	/// Confirm on row r of wnd stays in state with the message msg and asks for a paint at once
+	/// (the canvas gets a handle so that its repaints are counted).
+	/// </summary>
+	static void pickShowsMessage (MainCanvas c, int wnd, int r, int state, string msg) {
+		row (c, wnd, r);
+		if (!c.IsHandleCreated) {
+			c.CreateControl ();
+			c.Invalidated += (o, e) => m_iRepaints++;
+		}
+		int n = m_iRepaints;
+		Game.key (c, 0x100000);
+		Assert.Equal (state, c.m_iState);
+		Assert.Equal (msg, text (c.m_iWndMsg, 0));
+		Assert.True (m_iRepaints > n);
+	}
+
 	static string text (int wnd, int i) {
 		return TUW_Text.m_sa [TUWnd.getText (wnd, i)].ToString ().TrimEnd ();
 	}
@@ -114,6 +133,11 @@ public class ServerTests {
 			Assert.Equal (15, c.m_iState);
 			Assert.Equal ("1. Top 2000000", text (c.m_iWndRankResultMain, 1));
 			Assert.Equal ("2. Nick 1005000", text (c.m_iWndRankResultMain, 2));
+			// The server gone: Ranking stays on its menu and shows the message at once.
+			HttpConnection.m_sServer = "http://127.0.0.1:" + freePort () + "/";
+			pick (c, c.m_iWndRankResultCmd, 0);
+			pick (c, c.m_iWndTitleMenu, 1);
+			pickShowsMessage (c, c.m_iWndTitleSonotaB, 0, 7, "Cannot reach the server");
 		} finally {
 			s.stop ();
 		}
@@ -158,9 +182,7 @@ public class ServerTests {
 		MainCanvas c = Game.canvas ();
 		gameEnd (c, 1);
 		Game.key (c, 0x100000);
-		pick (c, c.m_iWndEntryCmd, 1);
-		Assert.Equal (13, c.m_iState);
-		Assert.Equal ("Log in first", text (c.m_iWndMsg, 0));
+		pickShowsMessage (c, c.m_iWndEntryCmd, 1, 13, "Log in first");
 		// It shows on the entry screen, over a frame cleared white.
 		System.Drawing.Graphics.FromImage (c.m_g.m_bmp).Clear (System.Drawing.Color.White);
 		c.paint (c.m_g);

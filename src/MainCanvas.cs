@@ -4045,6 +4045,7 @@ internal partial class MainCanvas : Canvas {
 		J_String s3 = new J_String (s);
 		TUWnd.setString (m_iWndMsg, 0, s3);
 		m_iMsgWait = t;
+		repaint ();
 	}
 
 	public void putPlan () {

@@ -396,7 +396,6 @@ internal partial class MainCanvas {
 		if (r == 1) {
 			m_iState = 8;
 			putMsg (new J_String ("Creating map..."), 1);
-			repaint ();
 			Update ();
 			newGame ();
 		} else if (r == 2 || r == 3) {
@@ -423,7 +422,6 @@ internal partial class MainCanvas {
 		int r = checkWndKey (m_iWndTitleSonotaB);
 		if (r == 1) {
 			loadRanking ();
-			repaint ();
 		} else if (r == 2) {
 			m_bLogin = 0;
 			setState (4);
@@ -453,7 +451,6 @@ internal partial class MainCanvas {
 		if (r == 1) {
 			m_iState = 6;
 			putMsg (new J_String ("Sending..."), 1);
-			repaint ();
 			Update ();
 			J_String s = sendNet ("login", new J_String (), null);
 			if (s != null && s.ToString () == "OK") {
@@ -516,7 +513,6 @@ internal partial class MainCanvas {
 			} else {
 				loadRanking ();
 			}
-			repaint ();
 		} else if (r != 0) {
 			setState (14);
 		}

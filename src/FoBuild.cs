@@ -85,8 +85,8 @@ class FoBuild{
     }
     public static int[] getNeighbor(int n){ // 隣接する建物
         int[] ra = null;
-        // Room for only two neighbours is allocated.
-        ra = new int[2];
+        // Room for all eight neighbours is allocated.
+        ra = new int[8];
         int ri = 0;
         int k = FoBuild.size() - 1;
         while(k >= 0){

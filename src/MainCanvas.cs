@@ -644,12 +644,13 @@ internal partial class MainCanvas : Canvas {
 						continue;
 					}
 					// Scans forward slot by slot (wrapping at 144) for the next departure slot
-					// with code >= 2. This loop never ends if the form has no such slot.
+					// with code >= 2. If the form has none, the scan stops after one day and the
+					// train waits until this slot comes round again.
 					do {
 						p = b % 0x90;
 						rt = Form.getDD (pf, p);
 						b++;
-					} while (rt < 2);
+					} while (rt < 2 && b < getDiaTime () + 0x90);
 					if (rt == 4) {
 						b--;
 					}
@@ -2436,7 +2437,7 @@ internal partial class MainCanvas : Canvas {
 	/// Adding half the divisor makes the division round to the nearest unit.
 	/// </summary>
 	public int getMfU (long a) {
-		int u = (int) ((a + 626065408L) / 18432000000L);
+		int u = (int) ((a + 9216000000L) / 18432000000L);
 		return u;
 	}
 
@@ -3732,8 +3733,8 @@ internal partial class MainCanvas : Canvas {
 				d++;
 			}
 		}
-		for (my = mr;my < mt;my++) {
-			for (mx = ms;mx < mf;mx++) {
+		for (my = mr;my <= mt;my++) {
+			for (mx = ms;mx <= mf;mx++) {
 				f0 = getMapTyp (my, mx);
 				if (f0 < 9 || f0 > 32) continue;
 				tfmM = new Transform ();
@@ -4297,6 +4298,7 @@ internal partial class MainCanvas : Canvas {
 				v [i] = dis.readLong ();
 			}
 		} catch (Exception) {
+			throw;
 		}
 	}
 
@@ -4306,6 +4308,7 @@ internal partial class MainCanvas : Canvas {
 				v [i] = dis.readInt ();
 			}
 		} catch (Exception) {
+			throw;
 		}
 	}
 
@@ -4315,6 +4318,7 @@ internal partial class MainCanvas : Canvas {
 				v [i] = dis.readShort ();
 			}
 		} catch (Exception) {
+			throw;
 		}
 	}
 
@@ -4404,7 +4408,7 @@ internal partial class MainCanvas : Canvas {
 	public void removeFoBuild (int my, int mx) {
 		int a, b, c;
 		int d = getMapIdx (my, mx);
-		if (d < 0) {
+		if (d < 0 || getMapTyp (my, mx) != 4) {
 			return;
 		}
 		int f = (FoBuild.m_fo [d]);
@@ -4534,6 +4538,7 @@ internal partial class MainCanvas : Canvas {
 				writeDOSAry (dos, mtp.sqw);
 			}
 		} catch (Exception) {
+			throw;
 		}
 	}
 

@@ -270,7 +270,7 @@ internal class Rail
     public static int[] getAll_Region(int fy, int fx, int ty, int tx)
     {
         int[] array_all = null;
-        array_all = TUJLib.composeArray(Rail.getAll_Cross(fy, fx, ty, fx), Rail.getAll_Cross(fy, fx, fy, fx));
+        array_all = TUJLib.composeArray(Rail.getAll_Cross(fy, fx, ty, fx), Rail.getAll_Cross(fy, fx, fy, tx));
         array_all = TUJLib.composeArray(Rail.getAll_Cross(fy, tx, ty, tx), array_all);
         array_all = TUJLib.composeArray(Rail.getAll_Cross(ty, fx, ty, tx), array_all);
         return array_all;

@@ -151,7 +151,7 @@ internal partial class Station
         int st = StBuild.remove(my, mx);
         // StBuild.remove returns the station number, which is -1 for an unknown tile; the anchor
         // is moved only when this tile was the anchor.
-        if (m_Y[st] != my || m_X[st] != mx)
+        if (st == -1 || m_Y[st] != my || m_X[st] != mx)
         {
             return;
         }

@@ -60,7 +60,7 @@ class Sub{
                     finegrid_surroundsMeshIndex++;
                 }
             }else{
-                if(ix > 0){
+                if(ix > 0 && x % 100 == 0){
                     ristenRYX[finegrid_surroundsMeshIndex] = iy;
                     finegrid_surroundsMeshIndex++;
                     ristenRYX[finegrid_surroundsMeshIndex] = ix-1;

@@ -472,7 +472,7 @@ internal class Train_rs {
 		// Pending negative positions are resolved first, so each position lies inside its rail
 		// before being mirrored.
 		if(m_arp[st*2]<0) {
-			advance(st,-m_arp[st*2],ti);
+			advance(Train.m_re[ti],m_arp[st*2],ti);
 		}
 		rsa=getAllRS(st);
 		st=setAllRS_r(rsa);

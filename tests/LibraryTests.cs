@@ -45,6 +45,10 @@ public class LibraryTests {
 		Assert.Equal (new int[] {1, 9}, Rail.getAllAngle16 (100, 100));
 		Assert.Equal (new int[] {3, 11}, Rail.getAllAngle16 (120, 120));
 		Assert.Equal (new int[] {2, 10}, Rail.getAllAngle16 (141, 141));
+		// A rail that ends mid-cell, entering it through its lower y edge only, is found there.
+		c.initData ();
+		c.addRail (0, 9900, 10050, 0, 10050, 10050);
+		Assert.Equal (new int[] {4, 12}, Rail.getAllAngle16 (100, 100).OrderBy (d => d));
 	}
 
 	/// <summary>

@@ -1,8 +1,8 @@
 using Xunit;
 
 /// <summary>
-/// Passengers and money over time: boarding when a train leaves a platform, and the day's
-/// counters at midnight.
+/// Passengers and money over time: boarding when a train leaves a platform, waiting there,
+/// turning at a rail's end, and the day's counters at midnight.
 /// </summary>
 public class PassengerTests {
 	/// <summary>
@@ -58,6 +58,39 @@ public class PassengerTests {
 		Assert.InRange (Train.m_aPaH [0] + Train.m_aPaO [0], 254, 255);
 		Assert.InRange (c.getBuildingOut (101, 101), 76, 94);
 		Assert.True (c.getBuildingOut (103, 100) > 0);
+	}
+
+	/// <summary>
+	/// A platform whose timetable waits in every slot has no departure that day: the train
+	/// arriving there waits until its slot comes round again, and the game goes on.
+	/// </summary>
+	[Fact]
+	public void WaitWithoutADepartureHoldsTheTrainADay () {
+		MainCanvas c = line ();
+		for (int t = 0;t < 144;t++) {
+			Form.m_DD [t] = 0;
+		}
+		System.Threading.Thread run = new System.Threading.Thread (() => runTo (c, c.m_la [0] + 120000));
+		run.IsBackground = true;
+		run.Start ();
+		Assert.True (run.Join (20000));
+		Assert.Equal (0, Train.m_NF [0]);
+		Assert.InRange (Train.m_SP [0], -86400000, -85600000);
+	}
+
+	/// <summary>
+	/// A train whose head ran past the end of its rail is pulled back to that end before it
+	/// turns, so the head car keeps its length and ends within the rail.
+	/// </summary>
+	[Fact]
+	public void TrainTurningPastItsRailEndStaysOnTheRail () {
+		line ();
+		int h = Train.m_rs [0];
+		Train_rs.advance (Train.m_re [0], Train_rs.m_arp [h * 2] + 1000, 0);
+		long car = Train_rs.m_arp [h * 2 + 1] - Train_rs.m_arp [h * 2];
+		Train.reverse (0, 0);
+		Assert.Equal (Rail.length_um (Train_rs.m_ari [h * 2 + 1] & 0xFFF), Train_rs.m_arp [h * 2 + 1]);
+		Assert.Equal (car, Train_rs.m_arp [h * 2 + 1] - Train_rs.m_arp [h * 2]);
 	}
 
 	/// <summary>

@@ -89,6 +89,28 @@ public class StationTests {
 		Assert.Equal (f, c.m_la [1]);
 		Assert.Equal (1, validStations ());
 		Assert.Equal (1, StBuild.size ());
+		// Removing a station building where none stands leaves the station.
+		Station.removeStBuild (y + 1, x + 4);
+		Assert.Equal (1, validStations ());
+	}
+
+	/// <summary>
+	/// Platforms on the cells a diagonal track crosses: (100, 100), (100, 101), (101, 101) and
+	/// (101, 102), each next to two or three of the others, join in one form; a point inside a
+	/// cell finds that cell's platform only.
+	/// </summary>
+	[Fact]
+	public void PlatformsAlongADiagonalJoinInOneForm () {
+		MainCanvas c = Game.canvas ();
+		c.initData ();
+		c.addRail (0, 10000, 10050, 0, 10400, 10450);
+		foreach (int[] m in new int[][] {new int[] {100, 100}, new int[] {100, 101}, new int[] {101, 101}, new int[] {101, 102}}) {
+			c.m_swa [4] = (short) m [0];
+			c.m_swa [5] = (short) m [1];
+			Assert.NotEqual (-1, c.constructFoBuild ());
+		}
+		Assert.Equal (new short[] {0, 0, 0, 0}, FoBuild.m_fo);
+		Assert.Equal (new int[] {3}, FoBuild.getAll_RYX (10150, 10250));
 	}
 
 	[Fact]

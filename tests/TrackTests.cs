@@ -120,9 +120,12 @@ public class TrackTests {
 		MainCanvas c = newGame (out y, out x);
 		int ry = y * 100 + 50, rx = x * 100;
 		layTrack (c);
-		// Cmd > Rail > Remove track; the cell cursor is on (y, x + 4), past the track's end.
-		keys (c, Esc, Esc, Enter, Enter, Down, Enter, Left, Left);
+		// Cmd > Rail > Remove track; the cell cursor is on (y, x + 4), past the track's end, where
+		// nothing is cut.
+		keys (c, Esc, Esc, Enter, Enter, Down, Enter);
 		Assert.Equal (2, c.m_iCmdNow);
+		keys (c, Enter, Enter, Left, Left);
+		Assert.Single (rails ());
 		long f = c.m_la [1];
 		keys (c, Enter, Enter);
 		Assert.Equal (new string[] {$"0/{ry},{rx}-0/{ry},{rx + 200}", $"0/{ry},{rx + 300}-0/{ry},{rx + 400}"}, rails ());

@@ -4399,7 +4399,7 @@ internal partial class MainCanvas : Canvas {
 					break;
 				}
 			}
-		} else {
+		} else if (getMapTyp (m_swa [4], m_swa [5]) == 4) {
 			removeRail (be, m_swa [4], m_swa [5]);
 		}
 		saveAuto ();
@@ -4408,7 +4408,7 @@ internal partial class MainCanvas : Canvas {
 	public void removeFoBuild (int my, int mx) {
 		int a, b, c;
 		int d = getMapIdx (my, mx);
-		if (d < 0 || getMapTyp (my, mx) != 4) {
+		if (d < 0) {
 			return;
 		}
 		int f = (FoBuild.m_fo [d]);

@@ -121,11 +121,13 @@ public class TrackTests {
 		int ry = y * 100 + 50, rx = x * 100;
 		layTrack (c);
 		// Cmd > Rail > Remove track; the cell cursor is on (y, x + 4), past the track's end, where
-		// nothing is cut.
+		// nothing is cut and the land stays as it is.
 		keys (c, Esc, Esc, Enter, Enter, Down, Enter);
 		Assert.Equal (2, c.m_iCmdNow);
+		int t = c.getMapTyp (y, x + 4);
 		keys (c, Enter, Enter, Left, Left);
 		Assert.Single (rails ());
+		Assert.Equal (t, c.getMapTyp (y, x + 4));
 		long f = c.m_la [1];
 		keys (c, Enter, Enter);
 		Assert.Equal (new string[] {$"0/{ry},{rx}-0/{ry},{rx + 200}", $"0/{ry},{rx + 300}-0/{ry},{rx + 400}"}, rails ());

@@ -4324,8 +4324,11 @@ internal partial class MainCanvas : Canvas {
 
 	public void readDIS (DataInputStream dis, sbyte[] v) {
 		try {
-			dis.read (v);
+			if (dis.read (v) < v.Length) {
+				throw new System.IO.EndOfStreamException ();
+			}
 		} catch (Exception) {
+			throw;
 		}
 	}
 

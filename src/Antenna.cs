@@ -33,8 +33,8 @@ class Antenna{
             }
             Antenna.m_t[n] = (sbyte)t;
             Antenna.m_z[n] = (short)z;
-            Antenna.m_y[n] = (int)y;
-            Antenna.m_x[n] = (int)x;
+            Antenna.m_y[n] = y;
+            Antenna.m_x[n] = x;
             ri = n;
         }
         return ri;

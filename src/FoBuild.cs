@@ -41,8 +41,7 @@ class FoBuild{
         return n;
     }
     public static int[] getAll_Form(int fo){
-        int[] va = null;
-        va = new int[FoBuild.size()];
+        int[] va = new int[FoBuild.size()];
         int ii = 0;
         int n = FoBuild.size() - 1;
         while(n >= 0){
@@ -56,12 +55,9 @@ class FoBuild{
         return v;
     }
     public static int[] getAll_RYX(int y, int x){
-        int[] ria = null;
         int[] fa = null;
-        ria = null;
-        fa = null;
         // 興味領域が重なっている総てのmesh座標
-        ria = Sub.getAllMesh_RYX(y, x);
+        int[] ria = Sub.getAllMesh_RYX(y, x);
         int n;
         n = 0;
         if(ria != null){
@@ -76,17 +72,14 @@ class FoBuild{
         return v;
     }
     public static int getMY(int n){
-        int ri = (int)FoBuild.m_my[n];
-        return ri;
+        return (int)FoBuild.m_my[n];
     }
     public static int getMX(int n){
-        int ri = (int)FoBuild.m_mx[n];
-        return ri;
+        return (int)FoBuild.m_mx[n];
     }
     public static int[] getNeighbor(int n){ // 隣接する建物
-        int[] ra = null;
         // Room for all eight neighbours is allocated.
-        ra = new int[8];
+        int[] ra = new int[8];
         int ri = 0;
         int k = FoBuild.size() - 1;
         while(k >= 0){
@@ -109,8 +102,7 @@ class FoBuild{
         return v;
     }
     public static int getNeighborCount(int n){ // 何方向に接しているか数える
-        int[] v = null;
-        v = getNeighbor(n);
+        int[] v = getNeighbor(n);
         int r;
         if(v == null){
             r = 0;
@@ -168,8 +160,7 @@ class FoBuild{
         return r;
     }
     public static int[] removeAll(int fo){
-        int[] va = null;
-        va = new int[FoBuild.size()*2];
+        int[] va = new int[FoBuild.size()*2];
         int ii = 0;
         int n = 0;
         while(n < FoBuild.size()){
@@ -196,8 +187,7 @@ class FoBuild{
     }
     public static int[] searchNeighbor(int my, int mx, int[] ra){
         int ii;
-        int[] va = null;
-        va = new int[8];
+        int[] va = new int[8];
         ii = 0;
         int n;
         n = searchIndex_Rail(my-1, mx-1, ra);
@@ -249,14 +239,13 @@ class FoBuild{
         return v;
     }
     public static int[] searchFoBuild_Form(int fo){
-        int[] ria = null;
-        ria = new int[FoBuild.size()];
+        int[] ria = new int[FoBuild.size()];
         int ii = 0;
         int n = 0;
         while(n < FoBuild.size()){
             // isForm does not check validity, so a request for -1 returns the removed slots.
             if(FoBuild.isForm(n, fo)){
-                ria[ii] = (int)n;
+                ria[ii] = n;
                 ii++;
             }
             n++;
@@ -325,8 +314,7 @@ class FoBuild{
         int r = -1;
         int k;
         int n;
-        int[] ria = null;
-        ria = searchIndex(my, mx);
+        int[] ria = searchIndex(my, mx);
         if(ria != null){
             n = 0;
             // The rail numbers in ra are tried in order, so an earlier rail in ra wins over a
@@ -357,8 +345,7 @@ class FoBuild{
         return r;
     }
     public static int[] searchFoIndexNeighbor(int my, int mx, int[] ria){
-        int[] va = null;
-        va = searchNeighbor(my, mx, ria);
+        int[] va = searchNeighbor(my, mx, ria);
         int n;
         int[] v;
         if(va == null){
@@ -390,7 +377,6 @@ class FoBuild{
     public static int size(){
         // Unlike Antenna.size, this requires m_fo to have been created; otherwise a null reference
         // is raised.
-        int r = (int)FoBuild.m_fo.Length;
-        return r;
+        return FoBuild.m_fo.Length;
     }
 }

@@ -45,14 +45,14 @@ internal class Form
 
     public static int addFoBuild(int st, int[] ria, int my, int mx, int rz)
     {
-        int[] array;
         if (st == -1)
         {
             return -1;
         }
         // A tile next to an existing form joins that form (first match); otherwise a new form slot
         // is made for the station.
-        int form = (array = FoBuild.searchFoIndexNeighbor(my, mx, ria)) == null ? add(st) : (int)array[0];
+        int[] forms = FoBuild.searchFoIndexNeighbor(my, mx, ria);
+        int form = forms == null ? add(st) : forms[0];
         return FoBuild.add(form, ria[0], my, mx, rz);
     }
 
@@ -133,7 +133,7 @@ internal class Form
 
     public static long getRP(int n, int i)
     {
-        return isValid(n) == 0 ? -1 : (long)m_arp[n * 2 + i];
+        return isValid(n) == 0 ? -1 : m_arp[n * 2 + i];
     }
 
     public static byte isValid(int i)
@@ -154,8 +154,7 @@ internal class Form
     /// </summary>
     public static int remove(int rz, int my, int mx)
     {
-        int st = remove(searchIndex(rz, my, mx));
-        return st;
+        return remove(searchIndex(rz, my, mx));
     }
 
     public static int remove(int n)
@@ -176,8 +175,7 @@ internal class Form
         {
             remove(result & 0x3FFF);
         }
-        int ret = result;
-        return ret;
+        return result;
     }
 
     public static void resize(int i)
@@ -190,8 +188,7 @@ internal class Form
 
     public static int searchIndex(int rz, int my, int mx)
     {
-        int index = FoBuild.searchFoIndex(rz, my, mx);
-        return index;
+        return FoBuild.searchFoIndex(rz, my, mx);
     }
 
     public static int[] searchFoBuild_Station(int sn)
@@ -265,8 +262,7 @@ internal class Form
         {
             array = TUJLib.arrayadd(array, st);
         }
-        int[] result = array;
-        return result;
+        return array;
     }
 
     public static void setRI(int fo, int i, int v)
@@ -282,7 +278,6 @@ internal class Form
     public static int size()
     {
         // Throws if the tables have never been allocated, unlike the other classes.
-        int length = m_st.Length;
-        return length;
+        return m_st.Length;
     }
 }

@@ -59,8 +59,7 @@ internal class StBuild
 
     public static int remove(int my, int mx)
     {
-        int st = remove(searchIndex(my, mx));
-        return st;
+        return remove(searchIndex(my, mx));
     }
 
     /// <summary>
@@ -169,8 +168,7 @@ internal class StBuild
         {
             array = TUJLib.arrayadd(array, st);
         }
-        int[] result = array;
-        return result;
+        return array;
     }
 
     public static int size()

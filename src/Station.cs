@@ -13,26 +13,22 @@ internal partial class Station
 
     public static int addFoBuild(int[] ria, int my, int mx, int rz)
     {
-        int result = Form.addFoBuild(getStIndexNeighbor(my, mx), ria, my, mx, rz);
-        return result;
+        return Form.addFoBuild(getStIndexNeighbor(my, mx), ria, my, mx, rz);
     }
 
     public static int addStBuild(int my, int mx)
     {
-        int result = StBuild.add(my, mx, getStIndexNeighbor(my, mx));
-        return result;
+        return StBuild.add(my, mx, getStIndexNeighbor(my, mx));
     }
 
     public static J_String getName(int my, int mx)
     {
-        J_String name = getName(searchStIndex(my, mx));
-        return name;
+        return getName(searchStIndex(my, mx));
     }
 
     public static J_String getName_Form(int n)
     {
-        J_String name = getName((int)Form.m_st[n]);
-        return name;
+        return getName((int)Form.m_st[n]);
     }
 
     /// <summary>
@@ -41,8 +37,7 @@ internal partial class Station
     /// </summary>
     public static int getStIndexNeighbor(int my, int mx)
     {
-        int[] array = null;
-        array = searchStIndexNeighbor(my, mx);
+        int[] array = searchStIndexNeighbor(my, mx);
         if (array == null)
         {
             return add(my, mx);
@@ -63,8 +58,7 @@ internal partial class Station
     /// </summary>
     public static int integrate(int my, int mx)
     {
-        int[] array = null;
-        array = searchStIndexNeighbor(my, mx);
+        int[] array = searchStIndexNeighbor(my, mx);
         int min = 2147483647;
         for (int i = 0; i < array.Length; i++)
         {
@@ -82,8 +76,7 @@ internal partial class Station
                 remove(array[j]);
             }
         }
-        int result = min;
-        return result;
+        return min;
     }
 
     public static byte isOriginStBuild(int my, int mx)
@@ -142,8 +135,7 @@ internal partial class Station
         {
             changeStation(index);
         }
-        int ret = result;
-        return ret;
+        return result;
     }
 
     public static void removeStBuild(int my, int mx)
@@ -230,8 +222,7 @@ internal partial class Station
     public static int[] searchStIndexNeighbor(int my, int mx)
     {
         // Building neighbours come first, then form neighbours; either part may be null.
-        int[] result = TUJLib.arrayadd(StBuild.searchStIndexNeighbor(my, mx), Form.searchStIndexNeighbor(my, mx));
-        return result;
+        return TUJLib.arrayadd(StBuild.searchStIndexNeighbor(my, mx), Form.searchStIndexNeighbor(my, mx));
     }
 
     public static void setName(int n, J_String s)
@@ -243,7 +234,6 @@ internal partial class Station
 
     public static int size()
     {
-        int length = m_Y.Length;
-        return length;
+        return m_Y.Length;
     }
 }

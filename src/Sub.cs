@@ -13,9 +13,7 @@ class Sub{
     /// </summary>
     public static int[] getAllMesh_RYX(int y, int x){
         int finegrid_surroundsMeshIndex = 0;
-        int[] ristenRYX = null;
-        ristenRYX = new int[2*4];
-        finegrid_surroundsMeshIndex = 0;
+        int[] ristenRYX = new int[2*4];
             int iy, ix;
             iy = y / 100;
             ix = x / 100;

@@ -149,8 +149,7 @@ internal class Rail
     }
     public static void division(int z, int y, int x)
     {
-        int[] nb_arr = null;
-        nb_arr = Rail.getAll_RZYX(z, y, x);
+        int[] nb_arr = Rail.getAll_RZYX(z, y, x);
         int i = 0;
         while (i < nb_arr.Length)
         {
@@ -161,8 +160,7 @@ internal class Rail
     public static int extend(int fz, int fy, int fx, int tz, int ty, int tx)
     {
         int resEx = 0;
-        int[] v = null;
-        v = new int[3];
+        int[] v = new int[3];
         v[0] = tz - fz;
         v[1] = ty - fy;
         v[2] = tx - fx;
@@ -250,10 +248,8 @@ internal class Rail
     public static int[] getAllAngle16(int my, int mx)
     {
         int i;
-        int[] result = null;
-        int[] r_arr = null;
-        r_arr = Rail.searchMP(my, mx);
-        result = new int[r_arr.Length * 2];
+        int[] r_arr = Rail.searchMP(my, mx);
+        int[] result = new int[r_arr.Length * 2];
         i = 0;
         while (i < r_arr.Length)
         {
@@ -264,13 +260,11 @@ internal class Rail
             i = i + 1;
         }
 
-        int[] res_fin = TUJLib.eraseRepeat(result);
-        return res_fin;
+        return TUJLib.eraseRepeat(result);
     }
     public static int[] getAll_Region(int fy, int fx, int ty, int tx)
     {
-        int[] array_all = null;
-        array_all = TUJLib.composeArray(Rail.getAll_Cross(fy, fx, ty, fx), Rail.getAll_Cross(fy, fx, fy, tx));
+        int[] array_all = TUJLib.composeArray(Rail.getAll_Cross(fy, fx, ty, fx), Rail.getAll_Cross(fy, fx, fy, tx));
         array_all = TUJLib.composeArray(Rail.getAll_Cross(fy, tx, ty, tx), array_all);
         array_all = TUJLib.composeArray(Rail.getAll_Cross(ty, fx, ty, tx), array_all);
         return array_all;
@@ -441,8 +435,7 @@ internal class Rail
     public static int getForm(int y, int x)
     {
         int nb;
-        int[] arr = null;
-        arr = Rail.searchMP(y, x);
+        int[] arr = Rail.searchMP(y, x);
         if (arr == null)
         {
             return -2;
@@ -595,8 +588,7 @@ internal class Rail
     }
     public static int eraseHeisoku(int my, int mx)
     {
-        int[] arr = null;
-        arr = Rail.searchMP(my, mx);
+        int[] arr = Rail.searchMP(my, mx);
         if (arr == null)
         {
             return -1;
@@ -807,8 +799,7 @@ internal class Rail
     }
     public static int getPos_cm(int nb, int z, int y, int x)
     {
-        int[] a = null;
-        a = Rail.getStartZYX(nb);
+        int[] a = Rail.getStartZYX(nb);
         if (a == null)
         {
             return -1;
@@ -822,8 +813,7 @@ internal class Rail
     }
     public static int getPos_h_cm(int nb, int y, int x)
     {
-        int[] a = null;
-        a = Rail.getStartRYX(nb);
+        int[] a = Rail.getStartRYX(nb);
         if (a == null)
         {
             return -1;
@@ -833,8 +823,7 @@ internal class Rail
     }
     public static long getPos_um(int nb, int z, int y, int x)
     {
-        int[] a = null;
-        a = new int[3];
+        int[] a = new int[3];
         a[0] = z;
         a[1] = y;
         a[2] = x;
@@ -842,8 +831,7 @@ internal class Rail
     }
     public static long getPos_um(int nb, int[] zyx)
     {
-        int[] a = null;
-        a = Rail.getStartZYX(nb);
+        int[] a = Rail.getStartZYX(nb);
         if (a == null)
         {
             return -1;
@@ -857,11 +845,8 @@ internal class Rail
     }
     public static int[] getPosR_M(int n, int my, int mx)
     {
-        int[] res = null;
-        long[] t = null;
-        res = null;
-        t = TUJLib.getCrossOfRect(my * 100, mx * 100, (my + 1) * 100, (mx + 1) * 100, Rail.m_iFY[n], Rail.m_iFX[n], Rail.m_iTY[n], Rail.m_iTX[n]);
-        res = new int[6];
+        long[] t = TUJLib.getCrossOfRect(my * 100, mx * 100, (my + 1) * 100, (mx + 1) * 100, Rail.m_iFY[n], Rail.m_iFX[n], Rail.m_iTY[n], Rail.m_iTX[n]);
+        int[] res = new int[6];
         // getCrossOfRect gives points as a divisor followed by numerators. The entries are divided
         // to get the entry point and the exit point.
         res[1] = (int)(t[1] / t[0]);
@@ -885,22 +870,16 @@ internal class Rail
     }
     public static int[] getPosM_cm(int n, int my, int mx)
     {
-        int[] res = null;
-        int[] cto = null;
-        res = null;
-        res = new int[2];
-        cto = Rail.getPosR_M(n, my, mx);
+        int[] res = new int[2];
+        int[] cto = Rail.getPosR_M(n, my, mx);
         res[0] = Rail.getPos_cm(n, cto[0], cto[1], cto[2]);
         res[1] = Rail.getPos_cm(n, cto[3], cto[4], cto[5]);
         return res;
     }
     public static long[] getPosM_um(int n, int my, int mx)
     {
-        int[] cto = null;
-        long[] res = null;
-        res = null;
-        res = new long[2];
-        cto = Rail.getPosR_M(n, my, mx);
+        long[] res = new long[2];
+        int[] cto = Rail.getPosR_M(n, my, mx);
         res[0] = Rail.getPos_um(n, cto[0], cto[1], cto[2]);
         res[1] = Rail.getPos_um(n, cto[3], cto[4], cto[5]);
         return res;
@@ -924,8 +903,7 @@ internal class Rail
     }
     public static int getPosMC_cm(int n, int my, int mx)
     {
-        int[] c = null;
-        c = Rail.getPosM_cm(n, my, mx);
+        int[] c = Rail.getPosM_cm(n, my, mx);
         if (c == null)
         {
             return -1;
@@ -935,8 +913,7 @@ internal class Rail
     }
     public static long getPosMC_um(int n, int my, int mx)
     {
-        long[] c = null;
-        c = Rail.getPosM_um(n, my, mx);
+        long[] c = Rail.getPosM_um(n, my, mx);
         if (c == null)
         {
             return -1L;
@@ -946,8 +923,7 @@ internal class Rail
     }
     public static int[] getEndZYX(int nb)
     {
-        int[] arr = null;
-        arr = new int[3];
+        int[] arr = new int[3];
         int rn = nb & 0x000FFF;
         if ((nb & 0x004000) == 0)
         {
@@ -1347,8 +1323,6 @@ internal class Rail
         int i;
         int[] a2_arr;
         int[] a1_arr;
-        a1_arr = null;
-        a2_arr = null;
         int[] nb_arr = null;
         // Return codes: -2 means no track at the point; 0 means one segment end; 2 means three
         // ends; 1 means exactly one platform tile lies on track through the point; -1 means any
@@ -1426,8 +1400,7 @@ internal class Rail
     }
     public static byte isParallel(int n, int w, int v)
     {
-        int[] a = null;
-        a = new int[2];
+        int[] a = new int[2];
         a[0] = w;
         a[1] = v;
         return TUJLib.isParallel(Rail.getVectorYX(n), a);
@@ -1741,8 +1714,7 @@ internal class Rail
     public static void removeSignal(int z, int y, int x)
     {
         int i;
-        int[] cto = null;
-        cto = Rail.getAll_StartEnd(z, y, x);
+        int[] cto = Rail.getAll_StartEnd(z, y, x);
         i = 0;
         while (i < cto.Length)
         {
@@ -1759,8 +1731,7 @@ internal class Rail
     public static byte isSetCross(int z, int y, int x, int d)
     {
         int i;
-        int[] r_arr = null;
-        r_arr = Rail.getAll_RZYX(z, y, x);
+        int[] r_arr = Rail.getAll_RZYX(z, y, x);
         if (r_arr == null)
         {
             return (byte)0;
@@ -1807,8 +1778,7 @@ internal class Rail
     public static int[] removeFoBuild(int z, int y, int x)
     {
         int fo;
-        int[] Pz_arr = null;
-        Pz_arr = Rail.getFormRZYX(z, y, x);
+        int[] Pz_arr = Rail.getFormRZYX(z, y, x);
         fo = Station.removeFoBuild(z, y, x);
         // A result of 0x4000 or more means no platform remains to recompute, so only the removed
         // positions are returned.
@@ -1826,19 +1796,14 @@ internal class Rail
         int j;
         int[] r_arr = null;
         int[] cto = null;
-        int[] my_arr = null;
-        int[] mx_arr = null;
+        int[] end_arr = null;
+        int[] next_arr = null;
         int[] nb_arr = null;
         int[] rt = null;
         int my;
         int mx;
         int[] cfm = null;
         long[] c = null;
-        rt = null;
-        nb_arr = null;
-        mx_arr = null;
-        my_arr = null;
-        cto = null;
         r_arr = FoBuild.getAll_Form(fo);
         // A platform on a single tile takes both of its ends from where its segment enters and
         // leaves that tile.
@@ -1858,8 +1823,8 @@ internal class Rail
             return;
         }
 
-        my_arr = new int[2];
-        mx_arr = new int[2];
+        end_arr = new int[2];
+        next_arr = new int[2];
         int detected_num = 0;
         int i2 = r_arr.Length - 1;
         while (i2 >= 0)
@@ -1869,8 +1834,8 @@ internal class Rail
             // stored together with that neighbour.
             if (rt.Length == 1)
             {
-                mx_arr[detected_num] = rt[0];
-                my_arr[detected_num] = r_arr[i2];
+                next_arr[detected_num] = rt[0];
+                end_arr[detected_num] = r_arr[i2];
                 detected_num = detected_num + 1;
             }
 
@@ -1881,12 +1846,12 @@ internal class Rail
         i = 0;
         while (i < 2)
         {
-            j = my_arr[i];
-            int three = FoBuild.m_ri[j];
-            cto = Rail.getPosR_M(three, FoBuild.m_my[j], FoBuild.m_mx[j]);
+            j = end_arr[i];
+            int nb = FoBuild.m_ri[j];
+            cto = Rail.getPosR_M(nb, FoBuild.m_my[j], FoBuild.m_mx[j]);
             my = cto[1];
             mx = cto[2];
-            j = mx_arr[i];
+            j = next_arr[i];
             cfm = Rail.getPosR_M(FoBuild.m_ri[j], FoBuild.m_my[j], FoBuild.m_mx[j]);
             // Of the end tile's two cell crossings, the one shared with the neighbouring tile is
             // the inner edge. The other crossing is used as the platform end.
@@ -1916,7 +1881,7 @@ internal class Rail
         i = 0;
         while (i < 2)
         {
-            int nbr = FoBuild.m_ri[my_arr[i]];
+            int nbr = FoBuild.m_ri[end_arr[i]];
             Form.setRI(fo, i, nbr);
             Form.setRP(fo, i, Rail.getPos_um_ryx(nbr, nb_arr[i * 2], nb_arr[i * 2 + 1]));
             i = i + 1;
@@ -1959,8 +1924,7 @@ internal class Rail
     }
     public static int searchArrowM(int rz, int my, int mx, int w, int v)
     {
-        int[] arr = null;
-        arr = Rail.searchMP(my, mx);
+        int[] arr = Rail.searchMP(my, mx);
         if (arr == null)
         {
             return -1;
@@ -1970,8 +1934,7 @@ internal class Rail
     }
     public static int searchArrow(int z, int y, int x, int w, int v)
     {
-        int[] arr = null;
-        arr = Rail.getAll_RZYX(z, y, x);
+        int[] arr = Rail.getAll_RZYX(z, y, x);
         if (arr == null)
         {
             return -1;
@@ -2007,8 +1970,7 @@ internal class Rail
     public static int[] searchConnect(int ri)
     {
         int wi;
-        int[] conn = null;
-        conn = new int[16];
+        int[] conn = new int[16];
         int conn_i = 0;
         wi = 0;
         while (wi < Rail.size())
@@ -2050,21 +2012,19 @@ internal class Rail
     }
     public static int[] searchConnectAndOwnM(int my, int mx)
     {
-        int[] result = null;
-        result = new int[1];
+        int[] result = new int[1];
         result[0] = Rail.searchIndexM(my, mx);
         return TUJLib.arrayadd(result, Rail.searchConnect(result[0]));
     }
     public static long[] searchForm(int nbr, long rp, int fo)
     {
         int nb;
-        long[] B_Type_Reference = null;
-        B_Type_Reference = new long[2];
+        long[] best = new long[2];
         int nbr_short = nbr & 0x000FFF;
-        B_Type_Reference[0] = -1L;
+        best[0] = -1L;
         // Slot 1 starts at the full segment length, so that any platform found replaces it. Slot 0
         // stays -1 when nothing matches.
-        B_Type_Reference[1] = Rail.length_um(nbr_short);
+        best[1] = Rail.length_um(nbr_short);
         nb = 0;
         while (nb < Form.size())
         {
@@ -2114,23 +2074,22 @@ internal class Rail
             // wins.
             if (dif >= -11520000000L)
             {
-                if ((B_Type_Reference[0] == -1L) || (dif <= B_Type_Reference[1]))
+                if ((best[0] == -1L) || (dif <= best[1]))
                 {
-                    B_Type_Reference[0] = (long)nb;
-                    B_Type_Reference[1] = dif;
+                    best[0] = (long)nb;
+                    best[1] = dif;
                 }
             }
 
             nb = nb + 1;
         }
 
-        return B_Type_Reference;
+        return best;
     }
     public static int[] getSignalAll(int hi)
     {
         int nb;
-        int[] sigal = null;
-        sigal = new int[3];
+        int[] sigal = new int[3];
         int sigal_n = 0;
         nb = 0;
         // The loop stops after two signals. The array has room for three because one segment can
@@ -2173,8 +2132,7 @@ internal class Rail
     public static void setSignalSt(int hi, int v)
     {
         int i;
-        int[] si_arr = null;
-        si_arr = Rail.getSignalAll(hi);
+        int[] si_arr = Rail.getSignalAll(hi);
         if (si_arr == null)
         {
             return;
@@ -2193,8 +2151,7 @@ internal class Rail
     }
     public static int searchIndexM(int my, int mx)
     {
-        int[] result = null;
-        result = Rail.searchMP(my, mx);
+        int[] result = Rail.searchMP(my, mx);
         if (result == null)
         {
             return -1;
@@ -2296,9 +2253,7 @@ internal class Rail
         int j;
         int num_res;
         int[] arrayres = null;
-        int[] conn_arr = null;
-        arrayres = null;
-        conn_arr = Rail.searchMP(y, x);
+        int[] conn_arr = Rail.searchMP(y, x);
         if (conn_arr == null)
         {
             return null;
@@ -2385,8 +2340,7 @@ internal class Rail
     }
     public static int searchNext(int nb)
     {
-        int[] nb_arr = null;
-        nb_arr = Rail.searchRailEnd(Rail.getEndZYX(nb));
+        int[] nb_arr = Rail.searchRailEnd(Rail.getEndZYX(nb));
         // A single hit is only this segment itself, so the track stops here (-2). Exactly two hits
         // give the other segment. -1 covers junctions where three or more meet.
         if (nb_arr.Length == 1)

@@ -64,10 +64,8 @@ internal class TUJLib {
 	/// a with v appended (a new array; a null a counts as empty).
 	/// </summary>
 	public static int[] arrayadd (int[] a, int v) {
-		int[] b;
 		int n = a == null ? 0 : a.Length;
-		b = resize (a, n + 1, v);
-		return b;
+		return resize (a, n + 1, v);
 	}
 
 	/// <summary>

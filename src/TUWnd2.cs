@@ -28,8 +28,7 @@ class TUWnd2 : TUWnd{
         TUW_Text2.init();
     }
     public static int add(int y, int x, int w, int v){
-        int r = TUWnd2.add(y,x,w,v,-1);
-        return r;
+        return TUWnd2.add(y,x,w,v,-1);
     }
     public static int add(int y, int x, int w, int v, int c){
         int r = TUWnd.add(y,x,w,v,c);
@@ -48,25 +47,22 @@ class TUWnd2 : TUWnd{
         TUWnd2.addText(n,y,x,c,-1,s);
     }
     public static unsafe void addText(int n, int y, int x, int fc, int bc, sbyte* cp){
-        J_String s = null;
-        s = new J_String(cp);
+        J_String s = new J_String(cp);
         TUWnd2.addText(n,y,x,fc,bc,s);
     }
     public static void addText(int n, int y, int x, int fc, int bc, J_String s){
-        int i;
-        i = 0;
+        int i = 0;
         while(i<256){
             // Window n owns text slots n*256 .. n*256+255 in TUWnd.m_iaT; a free slot holds -1.
             // When all 256 are used, the text is silently not added.
             int tunr = n * 256 + i;
             if(TUWnd.m_iaT[tunr] == -1){
-                int vy;
                 // 8204 is 12 with the font flag, giving one line height of exactly the font size.
                 // Width is 6 font units per byte, so a 4-byte string with font 48 is 4*6*48/12 =
                 // 96 pixels wide.
-                int vv = 8204;
-                vy = s.getBytes().Length * 6 | 8192;
-                TUWnd.m_iaT[tunr] = TUW_Text2.add(y,x,vv,vy,fc,bc, s);
+                int vw = 8204;
+                int vv = s.getBytes().Length * 6 | 8192;
+                TUWnd.m_iaT[tunr] = TUW_Text2.add(y,x,vw,vv,fc,bc, s);
                 break;
             }
             i++;
@@ -139,7 +135,7 @@ class TUWnd2 : TUWnd{
         TUW_Text2._wm_size(y,x);
     }
     public static void  _wm_size_main(int n){
-        int bp, lp, rp;
+        int vx, vw, vv;
         int vy = TUWnd2.m_iaVY[n] & 4095;
         if((TUWnd2.m_iaVY[n] & 8192) != 0){
             TUWnd.m_iaY[n] = vy * TUW_Text2.m_iFont / 12;
@@ -155,11 +151,11 @@ class TUWnd2 : TUWnd{
         if((TUWnd2.m_iaVY[n] & 16384) != 0){
             TUWnd.m_iaY[n] += TUWnd2.m_iRY / 2;
         }
-        rp = TUWnd2.m_iaVX[n] & 4095;
+        vx = TUWnd2.m_iaVX[n] & 4095;
         if((TUWnd2.m_iaVX[n] & 8192) != 0){
-            TUWnd.m_iaX[n] = rp * TUW_Text2.m_iFont / 12;
+            TUWnd.m_iaX[n] = vx * TUW_Text2.m_iFont / 12;
         }else{
-            TUWnd.m_iaX[n] = rp * TUWnd2.m_iRX / 480;
+            TUWnd.m_iaX[n] = vx * TUWnd2.m_iRX / 480;
         }
         if((TUWnd2.m_iaVX[n] & 4096) != 0){
             TUWnd.m_iaX[n] = -TUWnd.m_iaX[n];
@@ -167,17 +163,17 @@ class TUWnd2 : TUWnd{
         if((TUWnd2.m_iaVX[n] & 16384) != 0){
             TUWnd.m_iaX[n] += TUWnd2.m_iRX / 2;
         }
-        lp = TUWnd2.m_iaVW[n] & 4095;
+        vw = TUWnd2.m_iaVW[n] & 4095;
         if((TUWnd2.m_iaVW[n] & 8192) != 0){
-            TUWnd.m_iaW[n] = lp * TUW_Text2.m_iFont / 12;
+            TUWnd.m_iaW[n] = vw * TUW_Text2.m_iFont / 12;
         }else{
-            TUWnd.m_iaW[n] = lp * TUWnd2.m_iRY / 480;
+            TUWnd.m_iaW[n] = vw * TUWnd2.m_iRY / 480;
         }
-        bp = TUWnd2.m_iaVV[n] & 4095;
+        vv = TUWnd2.m_iaVV[n] & 4095;
         if((TUWnd2.m_iaVV[n] & 8192) != 0){
-            TUWnd.m_iaV[n] = bp * TUW_Text2.m_iFont / 12;
+            TUWnd.m_iaV[n] = vv * TUW_Text2.m_iFont / 12;
         }else{
-            TUWnd.m_iaV[n] = bp * TUWnd2.m_iRX / 480;
+            TUWnd.m_iaV[n] = vv * TUWnd2.m_iRX / 480;
         }
     }
 

@@ -46,8 +46,8 @@ internal class Train_rs {
 		byte b2_over=0;
 		int tw=0;
 		byte b2_heisoku=0;
-		byte bvt=0;
-		int ax=0;
+		byte again=0;
+		int ahead=0;
 		
 		for(tw=ed;tw!=-1;tw=m_ac[tw*2]) {
 			i=tw*2;
@@ -56,7 +56,7 @@ internal class Train_rs {
 		}
 		tw=ed;
 		do {
-			bvt=0;
+			again=0;
 			for(var rs=ed;rs!=-1;rs=m_ac[rs*2]) {
 				tw=rs;
 				i=rs*2;
@@ -67,7 +67,7 @@ internal class Train_rs {
 					// coupling gap, which together make a pitch of 23040000000.
 					m_arp[i+1]=m_arp[i]+22809600000L;
 					if(m_arp[i+1]<0L && b2_over==0) {
-						bvt=1;
+						again=1;
 					}
 				}
 				// The head car running off its rail end stops the pass. The caller must then
@@ -78,15 +78,15 @@ internal class Train_rs {
 				}
 				if(m_arp[i]<=0L) {
 					b2_heisoku=1;
-					ax=m_ac[i]*2+1;
-					m_ari[i]=m_ari[ax];
-					m_arp[i]=m_arp[ax]+230400000L;
+					ahead=m_ac[i]*2+1;
+					m_ari[i]=m_ari[ahead];
+					m_arp[i]=m_arp[ahead]+230400000L;
 					if(m_arp[i]<0L && b2_over==0) {
-						bvt=1;
+						again=1;
 					}
 				}
 			}
-		} while(bvt!=0);
+		} while(again!=0);
 		// When any car moved onto another rail, all of the train's sections are released and
 		// reclaimed starting from the last car visited.
 		if(b2_heisoku!=0) {
@@ -98,11 +98,9 @@ internal class Train_rs {
 	
 	public static int[] getAllRS(int st) {
 		var i=0;
-		int[] rs=null;
 		
 		// A chain holds at most 99 cars.
-		rs=new int[99];
-		i=0;
+		int[] rs=new int[99];
 		do {
 			rs[i]=st;
 			i++;
@@ -506,15 +504,14 @@ internal class Train_rs {
 	}
 	
 	public static int setAllRS(int[] rsa) {
-		var axi1=0;
+		var prev=-1;
 		int i=0;
 		var ac=0;
 		
-		axi1=-1;
 		for(i=0;i<rsa.Length;i++) {
 			ac=rsa[i]*2;
-			m_ac[ac]=(short)axi1;
-			axi1=rsa[i];
+			m_ac[ac]=(short)prev;
+			prev=rsa[i];
 			if(m_ac[ac]==-1) {
 				continue;
 			}

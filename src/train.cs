@@ -108,7 +108,6 @@ class Train {
   /// departure time.
   /// </summary>
   public static void leave (int n, int ms) {
-    int j = n * 512;
     if (m_DiaIdx[n] == -1) {
       m_DiaIdx[n] = 0;
       m_aDiaFo[n * 512 + m_DiaIdx[n]] = m_NF[n];
@@ -166,8 +165,7 @@ class Train {
     return getMaxSP_km(n) * 2000;
   }
   public static int[] getMYX (int n, int p) {
-    int[] yx = null;
-    yx = getRYX(n, p);
+    int[] yx = getRYX(n, p);
     // Divides both coordinates of the array from getRYX by 100 in place.
     yx[0] = yx[0] / 100;
     yx[1] = yx[1] / 100;
@@ -350,10 +348,9 @@ class Train {
   }
   /// <summary>有効なもの全て</summary>
   public static int[] renewMYX () {
-    int[] ret = null;
-    int j;
+    int[] ret = new int[size()];
+    int j = 0;
 
-    ret = new int[size()]; j = 0;
     for (int i = 0; i < size (); i++) {
       if (isArrange(i) != 0 && renewMYX(i) != 0) {
         ret[j] = i;
@@ -443,14 +440,13 @@ class Train {
       }
       // 限界速度で走行していない時
       ms = fi / (float)l < ms
-           ? (int)(fi / l)
+           ? fi / l
            : ms;
       // 加速して限界速度値より小さい値のタイミング
 
       a = ms * l + (int) bl; // 算定用
-      long l0;
       // From v² = v0² + 2·a·s, this is the square of the speed on reaching the limit point.
-      l0 = bl2 * 2 * l + bl * bl;
+      long l0 = bl2 * 2 * l + bl * bl;
 
       // If full acceleration would overshoot that speed, the step is cut to the time needed to get
       // there, but is at least 1.
@@ -470,8 +466,7 @@ class Train {
   /// </summary>
   public static void reverse (int ti, byte sf) {
     Train_rs.reverse(m_rs[ti], ti);
-    short s;
-    s = m_re[ti];
+    short s = m_re[ti];
     m_re[ti] = m_rs[ti];
     m_rs[ti] = s;
 
@@ -507,7 +502,7 @@ class Train {
     i = m_rs[ti] * 2; // 両矢印だから、矢印の番号は2の倍数
     rv = Rail.searchForm(Train_rs.m_ari[i], Train_rs.m_arp[i], m_NF[ti]);
 
-    m_NF[ti] = (short)(int)rv[0];
+    m_NF[ti] = (short)rv[0];
     m_NP[ti] = rv[1];
     // When a form is found, half of the train length plus the form length is added to the
     // remaining distance.

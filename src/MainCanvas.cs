@@ -239,7 +239,7 @@ internal partial class MainCanvas : Canvas {
 
 	/******** キー操作 ********/
 	public int m_scanKey (int ms) {
-		int a, d;
+		int a;
 		int key = getKeypadState ();
 		for (a = 0;a < 19;a++) {
 			// Released key. A positive hold time is cleared. Otherwise the counter goes further
@@ -303,8 +303,7 @@ internal partial class MainCanvas : Canvas {
 		// increment.
 		int rnd = (0x5d14e3aa - RND_type) / RND_count;
 		RND_count += n;
-		int a = rnd % n;
-		return a;
+		return rnd % n;
 	}
 
 	public int abs (int n) {
@@ -461,8 +460,7 @@ internal partial class MainCanvas : Canvas {
 	/// </summary>
 	public void setSByteA (sbyte[] a, int off, int len, J_String s) {
 		int i;
-		sbyte[] sb = null;
-		sb = s.getBytes ();
+		sbyte[] sb = s.getBytes ();
 		for (i = 0;i < a.Length && len > 0;i++, len--) {
 			if (i < sb.Length) {
 				a [i + off] = sb [i];
@@ -482,8 +480,7 @@ internal partial class MainCanvas : Canvas {
 	/// </summary>
 	public sbyte[] toASBFromABit (sbyte[] asb, int i, int n) {
 		int a;
-		sbyte[] b = null;
-		b = new sbyte [n * 8];
+		sbyte[] b = new sbyte [n * 8];
 		for (a = 0;a < n;a++) {
 			toASBFromBit (b, a * 8, asb [a + i]);
 		}
@@ -498,13 +495,11 @@ internal partial class MainCanvas : Canvas {
 
 	public int toBitFromByte (int bt, int i) {
 		int pw = 1 << i;
-		int b = (bt & pw) / pw;
-		return b;
+		return (bt & pw) / pw;
 	}
 
 	public J_String toString (sbyte[] a) {
-		J_String s = new J_String (a, 0, m_strlen (a));
-		return s;
+		return new J_String (a, 0, m_strlen (a));
 	}
 
 	/******** 初期設定 ********/
@@ -554,7 +549,7 @@ internal partial class MainCanvas : Canvas {
 
 	/******** 路線修正 ********/
 	public int addPoint (int z, int y, int x, int d, int s) {
-		int i, r;
+		int i;
 		i = Bunki.addIndex ();
 		if (i == -1) {
 			return -1;
@@ -564,15 +559,14 @@ internal partial class MainCanvas : Canvas {
 		}
 		Rail.division (z, y, x);
 		Heisoku.division (z, y, x);
-		r = Bunki.add (z, y, x, d);
-		return r;
+		return Bunki.add (z, y, x, d);
 	}
 
 	/******** 電車移動 ********/
 	public int advanceTrain (int ms) {
-		int a, i;
+		int a;
 		int[] ia, ia2;
-		int j, k, kf, st, p, t, rt, b, pf;
+		int k, kf, p, t, rt, b, pf;
 		byte sb;
 		int st2;
 		int[] ia3;
@@ -678,13 +672,13 @@ internal partial class MainCanvas : Canvas {
 				if (ia2.Length == 1) {
 					Train.reverse (a, 1);
 				} else if (ia2.Length == 2) {
-					int st7;
+					int next;
 					if (st2 == (ia2 [0] & 0xFFF)) {
-						st7 = ia2 [1];
+						next = ia2 [1];
 					} else {
-						st7 = ia2 [0];
+						next = ia2 [0];
 					}
-					Train.moveRail (a, st7);
+					Train.moveRail (a, next);
 				} else {
 					st3 = -1;
 					p = -1;
@@ -746,8 +740,7 @@ internal partial class MainCanvas : Canvas {
 	public void trainGetOff (int n, int st) {
 		int i, p1, p2, st2, j;
 		for (i = 0;i < 16;i++) {
-			int ty;
-			ty = n * 16 + i;
+			int ty = n * 16 + i;
 			p1 = Train.m_aPaH [ty];
 			p2 = Train.m_aPaO [ty];
 			if (p1 + p2 == 0) {
@@ -793,8 +786,7 @@ internal partial class MainCanvas : Canvas {
 			// An emptied slot is removed by shifting later slots down and clearing the last one.
 			// i-- re-examines the slot that moved into position i.
 			for (j = i;j < 15;j++) {
-				int j2;
-				j2 = n * 16 + j;
+				int j2 = n * 16 + j;
 				Train.m_aSS [j2] = Train.m_aSS [j2 + 1];
 				Train.m_aPaO [j2] = Train.m_aPaO [j2 + 1];
 				Train.m_aPaH [j2] = Train.m_aPaH [j2 + 1];
@@ -810,7 +802,7 @@ internal partial class MainCanvas : Canvas {
 	/// radius 1..15 around station s. It returns how many found a destination.
 	/// </summary>
 	public int trainGetOff_main (int s, int t, int p) {
-		int i, j, k, k2, pe, x, x2;
+		int i, j, k, pe, x, x2;
 		int ey = Station.m_Y [s];
 		x2 = Station.m_X [s];
 		pe = p;
@@ -818,8 +810,7 @@ internal partial class MainCanvas : Canvas {
 			for (j = -i;j <= i;j++) {
 				int y;
 				if (pe == 0) {
-					k2 = p - pe;
-					return k2;
+					return p - pe;
 				}
 				// x = |j| - i is <= 0, so (ey + j, x2 +/- x) traces the ring at Manhattan distance
 				// i. When x == 0 the ring point is on the axis and is visited only once.
@@ -834,8 +825,7 @@ internal partial class MainCanvas : Canvas {
 				}
 			}
 		}
-		k2 = p - pe;
-		return k2;
+		return p - pe;
 	}
 
 	public byte isMapRoad (int t) {
@@ -857,18 +847,18 @@ internal partial class MainCanvas : Canvas {
 	/// </summary>
 	public int trainGetOff_main_main (int y, int x, int l, int pt, int pe) {
 		int pa, j = 0;
-		int x2 = getMapTyp (y, x);
-		int j2 = -1;
-		if (x2 >= 9 && x2 <= 20) {
-			j2 = 0;
-			j = x2 - 9;
+		int t = getMapTyp (y, x);
+		int kind = -1;
+		if (t >= 9 && t <= 20) {
+			kind = 0;
+			j = t - 9;
 		}
-		if (x2 >= 21 && x2 <= 32) {
-			j2 = 1;
-			j = x2 - 21;
+		if (t >= 21 && t <= 32) {
+			kind = 1;
+			j = t - 21;
 		}
-		if (j2 == -1) {
-			if (isMapRoad (x2) != 0) {
+		if (kind == -1) {
+			if (isMapRoad (t) != 0) {
 				return 1;
 			}
 			return 0;
@@ -878,7 +868,7 @@ internal partial class MainCanvas : Canvas {
 		if (pa > pe) {
 			pa = pe;
 		}
-		if (j2 == pt) {
+		if (kind == pt) {
 			pa = pa / 16;
 		}
 		if (pa <= 0) {
@@ -967,9 +957,7 @@ internal partial class MainCanvas : Canvas {
 				break;
 			}
 		}
-		int[] ia3;
-		ia3 = TUJLib.arrayresize (ia, q + 1);
-		return ia3;
+		return TUJLib.arrayresize (ia, q + 1);
 	}
 
 	/// <summary>
@@ -988,8 +976,7 @@ internal partial class MainCanvas : Canvas {
 		int j1;
 		int i;
 		for (i = 0;i < am.Length;i += 2) {
-			int i0;
-			i0 = am [i];
+			int i0 = am [i];
 			j1 = am [i + 1];
 			setMapTyp (i0, j1, 4, -1);
 			int sqw = getPrice (i0, j1);
@@ -1047,8 +1034,7 @@ internal partial class MainCanvas : Canvas {
 	public int getCostTrain (int n, int c) {
 		// Price grows about 2^(n/4) per type step and linearly with car count c. Example: n = 0, c
 		// = 1 gives 256 * 20000 / 256000 * 1000 = 20 000.
-		int a = (int) (pow_2_8 (n * 2) * 20000L / 256000L * 1000L * c);
-		return a;
+		return (int) (pow_2_8 (n * 2) * 20000L / 256000L * 1000L * c);
 	}
 
 	/// <summary>
@@ -1454,8 +1440,7 @@ internal partial class MainCanvas : Canvas {
 			}
 			repaint ();
 		}
-		int a = checkWndKey (iWnd);
-		return a;
+		return checkWndKey (iWnd);
 	}
 
 	/// <summary>
@@ -1515,8 +1500,7 @@ internal partial class MainCanvas : Canvas {
 	/// otherwise.
 	/// </summary>
 	public int checkYesNoKey (int iWnd, int bSub) {
-		int pn;
-		pn = 3;
+		int pn = 3;
 		if (iWnd == m_iWndTitleLogin) {
 			pn = 2;
 		}
@@ -1857,10 +1841,8 @@ internal partial class MainCanvas : Canvas {
 	}
 
 	public Vector3D createNormalArray (int[] ia, int idx) {
-		Vector3D a = null;
-		Vector3D b = null;
-		a = new Vector3D (ia [idx + 3] - ia [idx + 0], ia [idx + 4] - ia [idx + 1], ia [idx + 5] - ia [idx + 2]);
-		b = new Vector3D (ia [idx + 6] - ia [idx + 0], ia [idx + 7] - ia [idx + 1], ia [idx + 8] - ia [idx + 2]);
+		Vector3D a = new Vector3D (ia [idx + 3] - ia [idx + 0], ia [idx + 4] - ia [idx + 1], ia [idx + 5] - ia [idx + 2]);
+		Vector3D b = new Vector3D (ia [idx + 6] - ia [idx + 0], ia [idx + 7] - ia [idx + 1], ia [idx + 8] - ia [idx + 2]);
 		a.cross (b);
 		return a;
 	}
@@ -2036,11 +2018,10 @@ internal partial class MainCanvas : Canvas {
 	}
 
 	public int distance (int a, int b) {
-		int x, y, d;
+		int x, y;
 		y = Station.m_Y [a] - Station.m_Y [b];
 		x = Station.m_X [a] - Station.m_X [b];
-		d = Math.sqrt (y * y + x * x);
-		return d;
+		return Math.sqrt (y * y + x * x);
 	}
 
 	public void drawArrow () {
@@ -2105,7 +2086,7 @@ internal partial class MainCanvas : Canvas {
 	public void extendRail (int d, int gr, int s) {
 		int fz, fy, fx, tz, io;
 		int[] ia;
-		int nx, ny, ny2, nx2, e, h, c2, q, p, k3;
+		int nx, ny, ny2, nx2, e, h, c2, q, p;
 		int bs;
 		int[] ia2 = null;
 		int p1;
@@ -2259,8 +2240,7 @@ internal partial class MainCanvas : Canvas {
 			if (i == 0) {
 				continue;
 			}
-			k3 = getPrice (q, p);
-			m_sqwCost += k3;
+			m_sqwCost += getPrice (q, p);
 		}
 		if (bs == -1) {
 			m_sqwCost = 0;
@@ -2290,12 +2270,12 @@ internal partial class MainCanvas : Canvas {
 		int[] ia = null;
 		ny3 = ty - fy;
 		nx3 = tx - fx;
-		int i3;
+		int gcd;
 		// The direction is reduced by the GCD and scaled by 4. Example: a delta of (200, 100)
 		// gives (8, 4).
-		i3 = TUJLib.getGCD (ny3, nx3);
-		ny3 = ny3 / i3;
-		nx3 = nx3 / i3;
+		gcd = TUJLib.getGCD (ny3, nx3);
+		ny3 = ny3 / gcd;
+		nx3 = nx3 / gcd;
 		ny3 = ny3 * 4;
 		nx3 = nx3 * 4;
 		a = TUJLib.getAngleYX360 (ty - fy, tx - fx);
@@ -2315,11 +2295,10 @@ internal partial class MainCanvas : Canvas {
 
 	public int getCostAddRail (int fz, int fy, int fx, int tz, int ty, int tx) {
 		int[] ia = null;
-		int q, w;
+		int q;
 		q = getCostConstructRail (fz, fy, fx, tz, ty, tx);
 		ia = getUseMeshRail (fy, fx, ty, tx);
-		w = q + getCostBuyGround (ia);
-		return w;
+		return q + getCostBuyGround (ia);
 	}
 
 	/// <summary>
@@ -2352,7 +2331,6 @@ internal partial class MainCanvas : Canvas {
 		int i;
 		int[] ia = null;
 		int j, k, k2, k3, k4;
-		int[] ia2 = null;
 		ia = new int [0x1000];
 		i = 0;
 		k4 = ty - fy;
@@ -2380,8 +2358,7 @@ internal partial class MainCanvas : Canvas {
 				j += k * 100;
 			}
 		}
-		ia2 = TUJLib.arrayresize (ia, i);
-		return ia2;
+		return TUJLib.arrayresize (ia, i);
 	}
 
 	public int getAngle (int pa, int pb) {
@@ -2397,18 +2374,15 @@ internal partial class MainCanvas : Canvas {
 
 
 	public int getClrR (int c) {
-		int a = getByteFromInt (c, 2);
-		return a;
+		return getByteFromInt (c, 2);
 	}
 
 	public int getClrG (int c) {
-		int a = getByteFromInt (c, 1);
-		return a;
+		return getByteFromInt (c, 1);
 	}
 
 	public int getClrB (int c) {
-		int a = getByteFromInt (c, 0);
-		return a;
+		return getByteFromInt (c, 0);
 	}
 
 	public int getByteFromInt (int v, int n) {
@@ -2437,24 +2411,20 @@ internal partial class MainCanvas : Canvas {
 	/// Adding half the divisor makes the division round to the nearest unit.
 	/// </summary>
 	public int getMfU (long a) {
-		int u = (int) ((a + 9216000000L) / 18432000000L);
-		return u;
+		return (int) ((a + 9216000000L) / 18432000000L);
 	}
 
 	public int getRfU (long a) {
 		// Rounds to the nearest unit, because 144 000 000 is half of 288 000 000.
-		int u = (int) ((a + 144000000L) / 288000000L);
-		return u;
+		return (int) ((a + 144000000L) / 288000000L);
 	}
 
 	public long getUfM (int a) {
-		long m = a * 1152L * 1000L * 1000L * 16L + 9216000000L;
-		return m;
+		return a * 1152L * 1000L * 1000L * 16L + 9216000000L;
 	}
 
 	public long getUfR (int a) {
-		long r = a * 1152L * 1000L * 250L;
-		return r;
+		return a * 1152L * 1000L * 250L;
 	}
 
 	/// <summary>
@@ -2544,8 +2514,7 @@ internal partial class MainCanvas : Canvas {
 	}
 
 	public int getRXfromMXC (int x) {
-		int a = getRXfromMX (x) + 100 / 2;
-		return a;
+		return getRXfromMX (x) + 100 / 2;
 	}
 
 	public int getSXfromMX (int x) {
@@ -2641,13 +2610,11 @@ internal partial class MainCanvas : Canvas {
 
 
 	public int getHour () {
-		int a = getHour (0);
-		return a;
+		return getHour (0);
 	}
 
 	public int getLandValue (int y, int x) {
-		int a = getLandValue (getMapVal (y, x));
-		return a;
+		return getLandValue (getMapVal (y, x));
 	}
 
 	public int getLandValue (int v) {
@@ -2694,53 +2661,42 @@ internal partial class MainCanvas : Canvas {
 	}
 
 	public int getVectorDiffFromD (int a, int b) {
-		int c = getVectorDiff (getVector (a), getVector (b));
-		return c;
+		return getVectorDiff (getVector (a), getVector (b));
 	}
 
 	public int getBuildingIn (int y, int x) {
-		int a;
 		if (y < 0 || y >= m_swa [0] || x < 0 || x >= m_swa [1]) {
 			return -1;
 		}
-		a = Building.m_in [m_sdwaMapIdx [y * m_swa [1] + x]];
-		return a;
+		return Building.m_in [m_sdwaMapIdx [y * m_swa [1] + x]];
 	}
 
 	public int getBuildingOut (int y, int x) {
-		int a;
 		if (y < 0 || y >= m_swa [0] || x < 0 || x >= m_swa [1]) {
 			return -1;
 		}
-		a = Building.m_out [m_sdwaMapIdx [y * m_swa [1] + x]];
-		return a;
+		return Building.m_out [m_sdwaMapIdx [y * m_swa [1] + x]];
 	}
 
 	public int getMapVal (int y, int x) {
-		int a;
 		if (y < 0 || y >= m_swa [0] || x < 0 || x >= m_swa [1]) {
 			return -1;
 		}
-		a = m_sbaMapVal [y * m_swa [1] + x];
-		return a;
+		return m_sbaMapVal [y * m_swa [1] + x];
 	}
 
 	public int getMapTyp (int y, int x) {
-		int a;
 		if (y < 0 || y >= m_swa [0] || x < 0 || x >= m_swa [1]) {
 			return -1;
 		}
-		a = m_sbaMapTyp [y * m_swa [1] + x];
-		return a;
+		return m_sbaMapTyp [y * m_swa [1] + x];
 	}
 
 	public int getMapIdx (int y, int x) {
-		int a;
 		if (y < 0 || y >= m_swa [0] || x < 0 || x >= m_swa [1]) {
 			return -1;
 		}
-		a = m_sdwaMapIdx [y * m_swa [1] + x];
-		return a;
+		return m_sdwaMapIdx [y * m_swa [1] + x];
 	}
 
 	/// <summary>
@@ -2964,15 +2920,13 @@ internal partial class MainCanvas : Canvas {
 	}
 
 	public void getTimeString (ref J_String a, long t) {
-		Calendar cal = null;
-		cal = Calendar.getInstance ();
+		Calendar cal = Calendar.getInstance ();
 		cal.setTimeInMillis (t);
 		getTimeString_main (ref a, cal);
 	}
 
 	public void getTimeString_main (ref J_String a, Calendar c) {
-		int w;
-		w = getTextWidth ();
+		int w = getTextWidth ();
 		if (w >= 25) {
 			createTimeString (ref a, c.get (4), c.get (5), c.get (6), c.get (7));
 		} else if (w >= 23) {
@@ -3077,8 +3031,7 @@ internal partial class MainCanvas : Canvas {
 			TUWnd2.put (m_iWndDate);
 			TUWnd2.put (m_iWndTime);
 			if (m_sba [4] != 0) {
-				int i;
-				i = (m_sba [4] & 3);
+				int i = (m_sba [4] & 3);
 				if (m_sba [4] == 4) {
 					i = 1;
 				}
@@ -3258,7 +3211,7 @@ internal partial class MainCanvas : Canvas {
 	/// (2^tier * (tier + 2) * 200). Own land (0) and platforms (4) cost nothing.
 	/// </summary>
 	public int getPrice (int my, int mx) {
-		int tmp1;
+		int lv;
 		int b = getMapTyp (my, mx);
 		if (b == 0) {
 			return 0;
@@ -3266,19 +3219,19 @@ internal partial class MainCanvas : Canvas {
 		if (b == 4) {
 			return 0;
 		}
-		tmp1 = getLandValue (my, mx);
+		lv = getLandValue (my, mx);
 		if (b == 3) {
-			return tmp1 + 100;
+			return lv + 100;
 		}
 		if (b >= 9 && b <= 20) {
 			b -= 9;
-			return tmp1 + pow_2 (b) * (b + 2) * 200;
+			return lv + pow_2 (b) * (b + 2) * 200;
 		}
 		if (b >= 21 && b <= 32) {
 			b -= 21;
-			return tmp1 + pow_2 (b) * (b + 2) * 200;
+			return lv + pow_2 (b) * (b + 2) * 200;
 		}
-		return tmp1;
+		return lv;
 	}
 
 	/// <summary>
@@ -3375,7 +3328,7 @@ internal partial class MainCanvas : Canvas {
 		m_tug.setColor (0x000066);
 		g.fillRect (0, 0, getWidth (), getHeight ());
 		int y, x, y2, x2, a, b, i0;
-		int i, j, j2, rea;
+		int i, j, j2, t;
 		int clr;
 		if (m_bPutSketch == 1) {
 			HDC__* hdc;
@@ -3528,14 +3481,14 @@ internal partial class MainCanvas : Canvas {
 				g.fillRect (x - a / 2, y - a / 2, a, a);
 			}
 		}
-		for (rea = 0;rea < Train.size ();rea++) {
-			if (Train.isArrange (rea) == 0) {
+		for (t = 0;t < Train.size ();t++) {
+			if (Train.isArrange (t) == 0) {
 				continue;
 			}
-			if (Train.isElevated (rea) != 0) {
+			if (Train.isElevated (t) != 0) {
 				continue;
 			}
-			putTrainRS (rea);
+			putTrainRS (t);
 		}
 		for (i = 0;i < Rail.size ();i++) {
 			if (Rail.isValid (i) == 0) {
@@ -3570,14 +3523,14 @@ internal partial class MainCanvas : Canvas {
 				g.fillRect (x - a / 2, y - a / 2, a, a);
 			}
 		}
-		for (rea = 0;rea < Train.size ();rea++) {
-			if (Train.isArrange (rea) == 0) {
+		for (t = 0;t < Train.size ();t++) {
+			if (Train.isArrange (t) == 0) {
 				continue;
 			}
-			if (Train.isElevated (rea) == 0) {
+			if (Train.isElevated (t) == 0) {
 				continue;
 			}
-			putTrainRS (rea);
+			putTrainRS (t);
 		}
 		if (m_sba [9] == 1) {
 			m_tug.setFont (m_fontT);
@@ -3620,8 +3573,7 @@ internal partial class MainCanvas : Canvas {
 		int w, h, vx, vy, vz, vrx, vry, vrz, vr;
 		int mx, my, mr, ms, mt, mf;
 		int px, py, px2, py2;
-		int pf, pz, pt, pz2, ur, rn, fun, fn, bp;
-		int z2, y2, z, x2, w2;
+		int fy, fx, ty, tx, fz, tz, len, pos;
 		int t11, t12, t13;
 		float ad, cZ;
 		int[] ia;
@@ -3779,15 +3731,15 @@ internal partial class MainCanvas : Canvas {
 		}
 		if (m_iFY != -1) {
 			if (m_iFT == 0) {
-				z2 = m_iPutRailFY;
-				y2 = m_iPutRailFX;
-				z = m_iPutRailTY;
-				x2 = m_iPutRailTX;
+				fy = m_iPutRailFY;
+				fx = m_iPutRailFX;
+				ty = m_iPutRailTY;
+				tx = m_iPutRailTX;
 				tfm2 = new Transform ();
-				tfm2.translate ((y2 + x2) / 2, (z2 + z) / 2, 0);
-				tfm2.rotate (0, 0, 1, TUJLib.getAngle (z2, y2, z, x2));
-				w2 = TUJLib.getLength (z2, y2, z, x2);
-				tfm2.scale ((float) (w2 / 100.0), 1, 1);
+				tfm2.translate ((fx + tx) / 2, (fy + ty) / 2, 0);
+				tfm2.rotate (0, 0, 1, TUJLib.getAngle (fy, fx, ty, tx));
+				len = TUJLib.getLength (fy, fx, ty, tx);
+				tfm2.scale ((float) (len / 100.0), 1, 1);
 				g3.renderObject3D (m_grRailG, tfm2);
 				d++;
 			} else {
@@ -3815,36 +3767,36 @@ internal partial class MainCanvas : Canvas {
 		for (a = 0;a < Rail.size ();a++) {
 			if (Rail.isValid (a) == 0) continue;
 			if (Rail.isRegionM (a, py, px, py2, px2) == 0) continue;
-			pf = Rail.m_iFY [a];
-			pz = Rail.m_iFX [a];
-			pt = Rail.m_iTY [a];
-			pz2 = Rail.m_iTX [a];
+			fy = Rail.m_iFY [a];
+			fx = Rail.m_iFX [a];
+			ty = Rail.m_iTY [a];
+			tx = Rail.m_iTX [a];
 			tfm2b = new Transform ();
 			if (Rail.isElevated (a) != 0) {
-				ur = Rail.m_iFZ [a];
-				rn = Rail.m_iTZ [a];
-				tfm2b.translate ((pz + pz2) / 2, (pf + pt) / 2, (ur + rn) / 2);
+				fz = Rail.m_iFZ [a];
+				tz = Rail.m_iTZ [a];
+				tfm2b.translate ((fx + tx) / 2, (fy + ty) / 2, (fz + tz) / 2);
 				tfm2b.rotate (Rail.getVectorY (a), -Rail.getVectorX (a), 0, Rail.getAngleZ (a));
 				tfm2b.rotate (0, 0, 1, Rail.getAngle (a));
-				fun = TUJLib.getLength (pf, pz, pt, pz2);
-				tfm2b.scale ((float) (fun / 100.0), 1, 1);
+				len = TUJLib.getLength (fy, fx, ty, tx);
+				tfm2b.scale ((float) (len / 100.0), 1, 1);
 				g3.renderObject3D (m_grRailE, tfm2b);
 				// Piers are spaced 64 units apart, starting 32 in from the rail end.
-				fn = Rail.length_cm (a) - 32;
-				while (fn > 0) {
-					ia = Rail.getPosRZYX (a, fn);
+				pos = Rail.length_cm (a) - 32;
+				while (pos > 0) {
+					ia = Rail.getPosRZYX (a, pos);
 					tfm = new Transform ();
 					tfm.scale (1, 1, (float) (ia [0] / 100.0));
 					tfm.translate (ia [2], ia [1], ia [0]);
 					tfm.rotate (0, 0, 1, Rail.getAngle (a));
 					g3.renderObject3D (m_prPier, tfm);
-					fn -= 64;
+					pos -= 64;
 				}
 			} else {
-				tfm2b.translate ((pz + pz2) / 2, (pf + pt) / 2, 0);
+				tfm2b.translate ((fx + tx) / 2, (fy + ty) / 2, 0);
 				tfm2b.rotate (0, 0, 1, Rail.getAngle (a));
-				bp = TUJLib.getLength (pf, pz, pt, pz2);
-				tfm2b.scale ((float) (bp / 100.0), 1, 1);
+				len = TUJLib.getLength (fy, fx, ty, tx);
+				tfm2b.scale ((float) (len / 100.0), 1, 1);
 				g3.renderObject3D (m_grRailG, tfm2b);
 			}
 			d++;
@@ -4036,8 +3988,7 @@ internal partial class MainCanvas : Canvas {
 
 	/******** メッセージ ********/
 	public unsafe void putMsg (sbyte* s, int t) {
-		J_String s2 = null;
-		s2 = new J_String (s);
+		J_String s2 = new J_String (s);
 		J_String s3 = new J_String (s2);
 		putMsg (s3, t);
 	}
@@ -4242,8 +4193,7 @@ internal partial class MainCanvas : Canvas {
 		} else {
 			g = (m_iBlockSize / 6);
 		}
-		int f = g;
-		m_tug.m_g.fillRect (ia [1] - m_iBlockSize / 10, ia [0] - m_iBlockSize / 10, f, f);
+		m_tug.m_g.fillRect (ia [1] - m_iBlockSize / 10, ia [0] - m_iBlockSize / 10, g, g);
 	}
 
 	public void putRail3D (int fy, int fx, int ty, int tx, int c) {
@@ -4277,8 +4227,7 @@ internal partial class MainCanvas : Canvas {
 
 	public int readDIS (DataInputStream dis, J_String s) {
 		int a = 0;
-		sbyte[] b = null;
-		b = new sbyte [1 << 12];
+		sbyte[] b = new sbyte [1 << 12];
 		try {
 			for (a = 0;a < b.Length;a++) {
 				b [a] = dis.readByte ();
@@ -4506,8 +4455,6 @@ internal partial class MainCanvas : Canvas {
 	public int SPRead (DataInputStream dis, MTP mtp) {
 		int si = 0;
 		J_String s = null;
-		si = 0;
-		s = null;
 		si = readDIS (dis, s) + 1;
 		if (mtp.sb != null) {
 			mtp.sb = readDISAry (dis, mtp.sb);
@@ -4744,33 +4691,27 @@ internal partial class MainCanvas : Canvas {
 
 	/*** 付加 ***/
 	public int searchPointIndexM () {
-		int pn = Bunki.searchIndexM (m_swa [4], m_swa [5]);
-		return pn;
+		return Bunki.searchIndexM (m_swa [4], m_swa [5]);
 	}
 
 	public int searchPointIndexR (int[] yx) {
-		int pn = Bunki.searchIndex (getMYfromRY (yx [0]), getMXfromRX (yx [1]));
-		return pn;
+		return Bunki.searchIndex (getMYfromRY (yx [0]), getMXfromRX (yx [1]));
 	}
 
 	public int searchFormIndex () {
-		int pn = Form.searchIndex (-1, m_swa [4], m_swa [5]);
-		return pn;
+		return Form.searchIndex (-1, m_swa [4], m_swa [5]);
 	}
 
 	public int searchStationIndex (int y, int x) {
-		int pn = Station.searchIndex (y, x);
-		return pn;
+		return Station.searchIndex (y, x);
 	}
 
 	public int searchStationIndex () {
-		int pn = searchStationIndex (m_swa [4], m_swa [5]);
-		return pn;
+		return searchStationIndex (m_swa [4], m_swa [5]);
 	}
 
 	public int searchStIndex () {
-		int pn = Station.searchStIndex (m_swa [4], m_swa [5]);
-		return pn;
+		return Station.searchStIndex (m_swa [4], m_swa [5]);
 	}
 
 	/******** アクセサ ********/
@@ -4864,8 +4805,7 @@ internal partial class MainCanvas : Canvas {
 	}
 
 	public void setPrimitiveTrainClr (int c) {
-		int[] ia = null;
-		ia = m_prTrain1.getColorArray ();
+		int[] ia = m_prTrain1.getColorArray ();
 		ia [4] = c;
 		ia [3] = c;
 		ia [2] = c;

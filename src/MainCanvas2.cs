@@ -1256,17 +1256,17 @@ internal partial class MainCanvas {
 	/// </summary>
 	public int takeTrain_main (int y, int x, int l, int pt) {
 		int pa, j = 0;
-		int x2 = getMapTyp (y, x);
-		int j2 = -1;
-		if (x2 >= 9 && x2 <= 20) {
-			j2 = 0;
-			j = x2 - 9;
+		int t = getMapTyp (y, x);
+		int kind = -1;
+		if (t >= 9 && t <= 20) {
+			kind = 0;
+			j = t - 9;
 		}
-		if (x2 >= 21 && x2 <= 32) {
-			j2 = 1;
-			j = x2 - 21;
+		if (t >= 21 && t <= 32) {
+			kind = 1;
+			j = t - 21;
 		}
-		if (j2 != pt) {
+		if (kind != pt) {
 			return 0;
 		}
 		pa = (100 - getBuildingOut (y, x)) * pow_2 (j) * 8;

@@ -48,7 +48,7 @@ partial class Module1 {
 	private static readonly uint m_dwStart = (uint) Environment.TickCount;
 
 	/// <summary>
-	/// Milliseconds (since about the start of the system; monotonic, wraps like the original).
+	/// Milliseconds (since about the start of the system; monotonic, wraps like the Windows call).
 	/// </summary>
 	public static uint timeGetTime () {
 		return unchecked (m_dwStart + (uint) m_sw.ElapsedMilliseconds);

@@ -3,7 +3,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// The library rules the jobs rest on, through the game's own callers: track directions, cells
+/// The library rules, through the game's own callers: track directions, cells
 /// and costs (TUJLib geometry and arrays), the save stream (big-endian) and byte strings.
 /// Track points are in hundredths of a cell; y = 10050 runs along the middle of cell row 100.
 /// </summary>

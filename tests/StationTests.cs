@@ -28,12 +28,11 @@ public class StationTests {
 	[Fact]
 	public void StationBetweenTwoPlatformsJoinsThemAsOneStation () {
 		int y, x;
-		long f = 0;
 		MainCanvas c = newGame (out y, out x);
 		layTrack (c);
 		keys (c, Esc, Esc, Left, Left, Left, Enter, Down, Enter, Down, Enter);
 		Assert.Equal (6, c.m_iCmdNow);
-		f = c.m_la [1];
+		long f = c.m_la [1];
 		keys (c, Enter, Right, Right, Enter);
 		Assert.Equal (f - 2 * 5000, c.m_la [1]);
 		Assert.Equal (2, validStations ());

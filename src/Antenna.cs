@@ -119,8 +119,8 @@ class Antenna{
     public static void resize(int n){
         Antenna.m_t = TUJLib.arrayresize(Antenna.m_t, n, -1);
         Antenna.m_z = TUJLib.arrayresize(Antenna.m_z, n);
-        Antenna.m_y = TUJLib.vf(Antenna.m_y, n);
-        Antenna.m_x = TUJLib.vf(Antenna.m_x, n);
+        Antenna.m_y = TUJLib.arrayresize(Antenna.m_y, n);
+        Antenna.m_x = TUJLib.arrayresize(Antenna.m_x, n);
     }
 
     public static int searchIndex(int z, int y, int x){

@@ -1902,11 +1902,11 @@ internal class Rail
         }
 
         Rail.m_iFZ = TUJLib.arrayresize(Rail.m_iFZ, i);
-        Rail.m_iFY = TUJLib.vf(Rail.m_iFY, i);
-        Rail.m_iFX = TUJLib.vf(Rail.m_iFX, i);
+        Rail.m_iFY = TUJLib.arrayresize(Rail.m_iFY, i);
+        Rail.m_iFX = TUJLib.arrayresize(Rail.m_iFX, i);
         Rail.m_iTZ = TUJLib.arrayresize(Rail.m_iTZ, i);
-        Rail.m_iTY = TUJLib.vf(Rail.m_iTY, i);
-        Rail.m_iTX = TUJLib.vf(Rail.m_iTX, i);
+        Rail.m_iTY = TUJLib.arrayresize(Rail.m_iTY, i);
+        Rail.m_iTX = TUJLib.arrayresize(Rail.m_iTX, i);
         Rail.m_iHS = TUJLib.arrayresize(Rail.m_iHS, i);
         Rail.m_iSS = TUJLib.arrayresize(Rail.m_iSS, i);
         Rail.m_iSE = TUJLib.arrayresize(Rail.m_iSE, i);

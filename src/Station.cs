@@ -180,10 +180,10 @@ internal partial class Station
     {
         m_Y = TUJLib.arrayresize(m_Y, i);
         m_X = TUJLib.arrayresize(m_X, i);
-        m_PDH = TUJLib.vf(m_PDH, i);
-        m_PDO = TUJLib.vf(m_PDO, i);
-        m_PLM = TUJLib.vf(m_PLM, i);
-        m_PTM = TUJLib.vf(m_PTM, i);
+        m_PDH = TUJLib.arrayresize(m_PDH, i);
+        m_PDO = TUJLib.arrayresize(m_PDO, i);
+        m_PLM = TUJLib.arrayresize(m_PLM, i);
+        m_PTM = TUJLib.arrayresize(m_PTM, i);
         m_sName = TUJLib.arrayresize(m_sName, i * 18);
     }
 

@@ -47,20 +47,6 @@ internal class TUJLib {
 	}
 
 	/// <summary>
-	/// The same resize as arrayresize, new entries 0.
-	/// </summary>
-	public static int[] vf (int[] a, int n) {
-		return resize (a, n, 0);
-	}
-
-	/// <summary>
-	/// The same resize as arrayresize, new entries set to fill.
-	/// </summary>
-	public static int[] ve (int[] a, int n, int fill) {
-		return resize (a, n, fill);
-	}
-
-	/// <summary>
 	/// a with v appended (a new array; a null a counts as empty).
 	/// </summary>
 	public static int[] arrayadd (int[] a, int v) {
@@ -598,9 +584,3 @@ internal class TUJLib {
 	}
 }
 
-/// <summary>
-/// The same helper library under its second name (the game's code calls it by both);
-/// every member is TUJLib's.
-/// </summary>
-internal class QUABEREXLib : TUJLib {
-}

@@ -38,11 +38,11 @@ class Building {
     m_type[n] = -1;
   }
   public static void resize (int i) {
-    m_type = QUABEREXLib.arrayresize(m_type, i, -1);
-    m_my   = QUABEREXLib.arrayresize(m_my, i);
-    m_mx   = QUABEREXLib.arrayresize(m_mx, i);
-    m_in   = QUABEREXLib.arrayresize(m_in, i);
-    m_out  = QUABEREXLib.arrayresize(m_out, i);
+    m_type = TUJLib.arrayresize(m_type, i, -1);
+    m_my   = TUJLib.arrayresize(m_my, i);
+    m_mx   = TUJLib.arrayresize(m_mx, i);
+    m_in   = TUJLib.arrayresize(m_in, i);
+    m_out  = TUJLib.arrayresize(m_out, i);
   }
   ///<summary>my x の建物をさがす</summary>
   public static int searchIndex (int my, int mx) {

@@ -130,7 +130,7 @@ class Train {
     return Train_rs.getAngleYX360(m_rs[ti], n);
   }
   public static int getAngle16 (int ti, int n) {
-    return QUABEREXLib.getAngle16from360(getAngleYX360(ti, n));
+    return TUJLib.getAngle16from360(getAngleYX360(ti, n));
   }
   public static float getAngleZ (int ti, int n) {
     return Train_rs.getAngleZ(m_rs[ti], n);
@@ -190,7 +190,7 @@ class Train {
     return Train_rs.getRYX(m_rs[ti], p);
   }
   public static int[] getRCYX (int n) {
-    return QUABEREXLib.getCenter(getRYX(n, 0), getRYX(n, 1));
+    return TUJLib.getCenter(getRYX(n, 0), getRYX(n, 1));
   }
   public static int getRCZ (int ti, int n) {
     return Train_rs.getRCZ(m_rs[ti], n);
@@ -227,7 +227,7 @@ class Train {
   /// <summary>[i] から
   /// [i+1]までのベクトル（n番目の車輪周辺）</summary>
   public static int[] getVectorYX (int ti, int n) {
-    return QUABEREXLib.
+    return TUJLib.
       subVector(getRYX(ti, n * 2), getRYX(ti, n * 2 + 1));
   }
   /// <summary>編成 n の台車 i 番が向いている方向のベクトル Y</summary>
@@ -357,7 +357,7 @@ class Train {
         j++;
       }
     }
-    return QUABEREXLib.arrayresize(ret, j);
+    return TUJLib.arrayresize(ret, j);
   }
   public static byte renewRZYX (int n) {
     if (isArrange(n) == 0) return 0;
@@ -370,25 +370,25 @@ class Train {
     }
   }
   public static void resize (int i) {
-    m_n = QUABEREXLib.arrayresize(m_n, i, -1);
-    m_rc = QUABEREXLib.arrayresize(m_rc, i);
-    m_rs = QUABEREXLib.arrayresize(m_rs, i);
-    m_re = QUABEREXLib.arrayresize(m_re, i);
-    m_NF = QUABEREXLib.arrayresize(m_NF, i);
-    m_NP = QUABEREXLib.arrayresize(m_NP, i);
-    m_aSS = QUABEREXLib.arrayresize(m_aSS, i * 16);
-    m_aPaH = QUABEREXLib.arrayresize(m_aPaH, i * 16);
-    m_aPaO = QUABEREXLib.arrayresize(m_aPaO, i * 16);
-    m_SP = QUABEREXLib.vf(m_SP, i);
-    m_Typ = QUABEREXLib.arrayresize(m_Typ, i);
-    m_Clr = QUABEREXLib.vf(m_Clr, i);
-    m_IncomeD = QUABEREXLib.arrayresize(m_IncomeD, i);
-    m_IncomeM = QUABEREXLib.arrayresize(m_IncomeM, i);
-    m_IncomeY = QUABEREXLib.arrayresize(m_IncomeY, i);
-    m_DiaIdx = QUABEREXLib.arrayresize(m_DiaIdx, i, -1);
-    m_aDiaFo = QUABEREXLib.arrayresize(m_aDiaFo, i * 512, -1);
-    m_aDiaAr = QUABEREXLib.ve(m_aDiaAr, i * 512, -1);
-    m_aDiaLe = QUABEREXLib.ve(m_aDiaLe, i * 512, -1);
+    m_n = TUJLib.arrayresize(m_n, i, -1);
+    m_rc = TUJLib.arrayresize(m_rc, i);
+    m_rs = TUJLib.arrayresize(m_rs, i);
+    m_re = TUJLib.arrayresize(m_re, i);
+    m_NF = TUJLib.arrayresize(m_NF, i);
+    m_NP = TUJLib.arrayresize(m_NP, i);
+    m_aSS = TUJLib.arrayresize(m_aSS, i * 16);
+    m_aPaH = TUJLib.arrayresize(m_aPaH, i * 16);
+    m_aPaO = TUJLib.arrayresize(m_aPaO, i * 16);
+    m_SP = TUJLib.arrayresize(m_SP, i);
+    m_Typ = TUJLib.arrayresize(m_Typ, i);
+    m_Clr = TUJLib.arrayresize(m_Clr, i);
+    m_IncomeD = TUJLib.arrayresize(m_IncomeD, i);
+    m_IncomeM = TUJLib.arrayresize(m_IncomeM, i);
+    m_IncomeY = TUJLib.arrayresize(m_IncomeY, i);
+    m_DiaIdx = TUJLib.arrayresize(m_DiaIdx, i, -1);
+    m_aDiaFo = TUJLib.arrayresize(m_aDiaFo, i * 512, -1);
+    m_aDiaAr = TUJLib.arrayresize(m_aDiaAr, i * 512, -1);
+    m_aDiaLe = TUJLib.arrayresize(m_aDiaLe, i * 512, -1);
   }
   public static void resizeDia () {
     if (m_DiaIdx == null || m_DiaIdx.Length < size()) resize(size());
@@ -452,7 +452,7 @@ class Train {
       // there, but is at least 1.
       if (a * (long)a > l0) {
 
-        f = (float)(QUABEREXLib.sqrt_f(l0) - (float)bl);
+        f = (float)(TUJLib.sqrt_f(l0) - (float)bl);
         int f2 = (int)((double)f / l);
 
         ms = 1 > f2 ? 1 : f2;
@@ -574,10 +574,10 @@ class Train {
     // ここから垂線　対象：その一つだけが変わる
     b = my * 100 + 50;
     a = mx * 100 + 50;
-    if (QUABEREXLib.isPointOnLine_yx(b, a,
+    if (TUJLib.isPointOnLine_yx(b, a,
             Rail.m_iFY[ri], Rail.m_iFX[ri],
             Rail.m_iTY[ri], Rail.m_iTX[ri]) == 0) {
-      d = QUABEREXLib.getPointOfSlant_yx(b, a,
+      d = TUJLib.getPointOfSlant_yx(b, a,
             Rail.m_iFY[ri], Rail.m_iFX[ri],
             Rail.m_iTY[ri], Rail.m_iTX[ri]);
       b = (int)(d[1] / d[0]);

@@ -12,7 +12,7 @@ internal class Bunki {
 	public static short[] m_mx;
 	public static int add(int z, int y, int x, int d) {
 		var i=0;
-		int[] axi=null;
+		int[] ria=null;
 		
 		// addIndex returns -1 once m_max slots are in use. That value is then used as an index
 		// here, so callers must not add past the limit.
@@ -23,13 +23,13 @@ internal class Bunki {
 		for(var p=0;p<18;p++) {
 			m_sbaDia[i*18+p]=0;
 		}
-		axi=Rail.getAll_RZYX(z,y,x);
+		ria=Rail.getAll_RZYX(z,y,x);
 		// Whichever connected rail lies along the given direction, d is replaced by the angle of
 		// the other rail. The cell is then taken half a unit along that angle.
-		if(Rail.getAngleYX360(axi[0],y,x)%180==d%180) {
-			d=Rail.getAngleYX360(axi[1],y,x);
-		} else if(Rail.getAngleYX360(axi[1],y,x)%180==d%180) {
-			d=Rail.getAngleYX360(axi[0],y,x);
+		if(Rail.getAngleYX360(ria[0],y,x)%180==d%180) {
+			d=Rail.getAngleYX360(ria[1],y,x);
+		} else if(Rail.getAngleYX360(ria[1],y,x)%180==d%180) {
+			d=Rail.getAngleYX360(ria[0],y,x);
 		}
 		// Coordinates are in hundredths of a cell. For example, y=250 and sin(d)=1 give
 		// (250+50)/100, which is cell 3.
@@ -40,17 +40,17 @@ internal class Bunki {
 	
 	public static int addIndex() {
 		var i=0;
-		int axi=0;
+		int n=0;
 
-		axi=size();
+		n=size();
 		
 		// The first freed slot is reused before the arrays grow, and they grow one slot at a time.
-		for(i=0;i<axi;i++) {
+		for(i=0;i<n;i++) {
 			if(m_y[i]==-1) {
 				break;
 			}
 		}
-		if(i==axi) {
+		if(i==n) {
 			if(i==m_max) { return -1; }
 			resize(i+1);
 		}
@@ -66,14 +66,14 @@ internal class Bunki {
 	/// Returns 1 for any nonzero z, so every nonzero height counts as elevated.
 	/// </summary>
 	public static byte isElevated(int n) {
-		byte axb0;
+		byte r;
 		
 		if(m_z[n]!=0) {
-			axb0=1;
+			r=1;
 		} else {
-			axb0=0;
+			r=0;
 		}
-		return axb0;
+		return r;
 	}
 
 	/// <summary>
@@ -82,7 +82,7 @@ internal class Bunki {
 	/// rail passes through both (y,x) and (w,v).
 	/// </summary>
 	public static byte isSet(int z,int y,int x,int d,int w,int v) {
-		int[] axi=null;
+		int[] ria=null;
 		int i=0;
 
 		for(i=0;i<size();i++) {
@@ -91,20 +91,20 @@ internal class Bunki {
 			}
 		}
 		
-		axi=Rail.getAll_RZYX(z,y,x);
-		if(axi==null) {
+		ria=Rail.getAll_RZYX(z,y,x);
+		if(ria==null) {
 			return 0;
 		}
-		if(axi.Length==1) {
-			if(Rail.isStart(axi[0],z,y,x)!=0 || Rail.isEnd(axi[0],z,y,x)!=0) {
+		if(ria.Length==1) {
+			if(Rail.isStart(ria[0],z,y,x)!=0 || Rail.isEnd(ria[0],z,y,x)!=0) {
 				return 0;
 			}
 		}
-		for(i=0;i<axi.Length;i++) {
-			if(TUJLib.diffAngle90(d,Rail.getAngleYX360(axi[i],y,x))>30) {
+		for(i=0;i<ria.Length;i++) {
+			if(TUJLib.diffAngle90(d,Rail.getAngleYX360(ria[i],y,x))>30) {
 				return 0;
 			}
-			if(Rail.isPointOnLine(axi[i],z,y,x)!=0 && Rail.isPointOnLine(axi[i],z,w,v)!=0) {
+			if(Rail.isPointOnLine(ria[i],z,y,x)!=0 && Rail.isPointOnLine(ria[i],z,w,v)!=0) {
 				return 0;
 			}
 		}
@@ -124,27 +124,27 @@ internal class Bunki {
 	}
 	
 	public static byte isStraight(int i) {
-		byte axb0;
+		byte r;
 		
 		if(TUJLib.toBitFromASB(m_sbaDia,i)==0) {
-			axb0=1;
+			r=1;
 		} else {
-			axb0=0;
+			r=0;
 		}
-		return axb0;
+		return r;
 	}
 	
 	public static byte isValid(int i) {
-		byte axb0;
+		byte r;
 		
 		if(size()<=i || i<0) {
-			axb0=0;
+			r=0;
 		} else if(m_y[i]==-1) {
-			axb0=0;
+			r=0;
 		} else {
-			axb0=1;
+			r=1;
 		}
-		return axb0;
+		return r;
 	}
 	
 	public static byte remove(int y,int x,byte be) {

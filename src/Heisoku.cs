@@ -166,43 +166,43 @@ internal class Heisoku {
 	/// at every end.
 	/// </summary>
 	public static int division(int z,int y,int x) {
-		var hs1=-1;
-		int[] hs=null;
+		var ai=-1;
+		int[] rn=null;
 		
-		hs=Rail.getAll_StartEnd(z,y,x);
-		if(hs==null) {
+		rn=Rail.getAll_StartEnd(z,y,x);
+		if(rn==null) {
 			Rail.division(z,y,x);
-			hs=Rail.getAll_StartEnd(z,y,x);
+			rn=Rail.getAll_StartEnd(z,y,x);
 		}
-		if(hs.Length==1) {
+		if(rn.Length==1) {
 			return -1;
 		}
-		if(hs.Length==2 && Rail.getHS(hs[0])!=Rail.getHS(hs[1])) {
+		if(rn.Length==2 && Rail.getHS(rn[0])!=Rail.getHS(rn[1])) {
 			return Antenna.searchIndex(z,y,x);
 		}
-		hs1=Antenna.add(1,z,y,x);
-		Rail.changeHeisokuOne(hs[1],add(),hs[0]);
-		Rail.addSignal(hs[0]);
-		Rail.addSignal(hs[1]);
-		if(hs.Length==2) {
-			return hs1;
+		ai=Antenna.add(1,z,y,x);
+		Rail.changeHeisokuOne(rn[1],add(),rn[0]);
+		Rail.addSignal(rn[0]);
+		Rail.addSignal(rn[1]);
+		if(rn.Length==2) {
+			return ai;
 		}
-		Rail.addSignal(hs[2]);
+		Rail.addSignal(rn[2]);
 		// The low 12 bits are the rail index; higher bits carry the direction flag.
-		hs[0]=hs[0]&4095;
-		hs[1]=hs[1]&4095;
-		hs[2]=hs[2]&4095;
-		// At a three-way point, each branch still sharing a section with hs[2] is split off again,
+		rn[0]=rn[0]&4095;
+		rn[1]=rn[1]&4095;
+		rn[2]=rn[2]&4095;
+		// At a three-way point, each branch still sharing a section with rn[2] is split off again,
 		// with a type-2 antenna.
-		if(Rail.m_iHS[hs[0]]==Rail.m_iHS[hs[2]]) {
+		if(Rail.m_iHS[rn[0]]==Rail.m_iHS[rn[2]]) {
 			Antenna.add(2,z,y,x);
-			Rail.changeHeisokuOne(hs[0],add(),hs[2]);
+			Rail.changeHeisokuOne(rn[0],add(),rn[2]);
 		}
-		if(Rail.m_iHS[hs[1]]==Rail.m_iHS[hs[2]]) {
+		if(Rail.m_iHS[rn[1]]==Rail.m_iHS[rn[2]]) {
 			Antenna.add(2,z,y,x);
-			Rail.changeHeisokuOne(hs[1],add(),hs[2]);
+			Rail.changeHeisokuOne(rn[1],add(),rn[2]);
 		}
-		return hs1;
+		return ai;
 	}
 	
 	public static int division(int[] zyx) {
@@ -241,28 +241,28 @@ internal class Heisoku {
 	}
 				
 	public static byte isValid(int n) {
-		byte axb0;
+		byte r;
 		
 		if(n<0 || size()<=n) {
-			axb0=0;
+			r=0;
 		} else if(m_ti[n]==-2) {
-			axb0=0;
+			r=0;
 		} else {
-			axb0=1;
+			r=1;
 		}
-		return axb0;
+		return r;
 	}
 
 	public static byte remove(int n) {
-		byte axb0;
+		byte r;
 		
 		if(n<0 || size()<=n) {
-			axb0=0;
+			r=0;
 		} else {
 			m_ti[n]=-2;
-			axb0=1;
+			r=1;
 		}
-		return axb0;
+		return r;
 	}
 	
 	/// <summary>

@@ -217,17 +217,17 @@ internal class Train_rs {
 	public static int[] getCollision(int a,int b) {
 		var ri=0;
 		var ti=0;
-		int[] axi=null;
+		int[] hit=null;
 		
 		for(var i=0;(ri=getIndex(a,i))!=-1;i++) {
 			for(var k=0;(ti=getIndex(b,k))!=-1;k++) {
 				if(m_amy[ri]==m_amy[ti] && m_amx[ri]==m_amx[ti] && TUJLib.abs(m_az[ri]-m_az[ti])<8) {
-					axi=new int[4];
-					axi[0]=m_amy[ri];
-					axi[1]=m_amx[ri];
-					axi[2]=a;
-					axi[3]=b;
-					return axi;
+					hit=new int[4];
+					hit[0]=m_amy[ri];
+					hit[1]=m_amx[ri];
+					hit[2]=a;
+					hit[3]=b;
+					return hit;
 				}
 			}
 		}
@@ -264,14 +264,14 @@ internal class Train_rs {
 	}
 	
 	public static byte isElevated(int rs) {
-		byte axb0;
+		byte r;
 		
 		if(m_az[rs*2]==0 && m_az[rs*2+1]==0) {
-			axb0=0;
+			r=0;
 		} else {
-			axb0=1;
+			r=1;
 		}
-		return axb0;
+		return r;
 	}
 	
 	public static byte isElevated_st(int st) {
@@ -295,49 +295,49 @@ internal class Train_rs {
 	}
 		
 	public static byte isMYX_rs(int rs,int my,int mx) {
-		byte axb0;
+		byte r;
 		
 		if(isMYX_f(rs,my,mx)!=0 || isMYX_r(rs,my,mx)!=0) {
-			axb0=1;
+			r=1;
 		} else {
-			axb0=0;
+			r=0;
 		}
-		return axb0;
+		return r;
 	}
 	
 	public static byte isMYX_f(int rs,int my,int mx) {
-		byte axb0;
+		byte r;
 		
 		if(m_amy[rs*2 ]==my && m_amx[rs*2 ]==mx) {
-			axb0=1;
+			r=1;
 		} else {
-			axb0=0;
+			r=0;
 		}
-		return axb0;
+		return r;
 	}
 	
 	public static byte isMYX_r(int rs,int my,int mx) {
-		byte axb0;
+		byte r;
 		
 		if(m_amy[rs*2+1]==my && m_amx[rs*2+1]==mx) {
-			axb0=1;
+			r=1;
 		} else {
-			axb0=0;
+			r=0;
 		}
-		return axb0;
+		return r;
 	}
 	
 	public static byte isValid(int n) {
-		byte axb0;
+		byte r;
 		
 		if(n<0 || size()<=n) {
-			axb0=0;
+			r=0;
 		} else if(m_ac[n*2]==-2) {
-			axb0=0;
+			r=0;
 		} else {
-			axb0=1;
+			r=1;
 		}
-		return axb0;
+		return r;
 	}
 	
 	public static byte moveRail(int ti,int st,int rb) {

@@ -12,8 +12,8 @@ class Sub{
     /// outside 0..m_iMY and 0..m_iMX are dropped.
     /// </summary>
     public static int[] getAllMesh_RYX(int y, int x){
-        int finegrid_surroundsMeshIndex = 0;
-        int[] ristenRYX = new int[2*4];
+        int n = 0;
+        int[] myx = new int[2*4];
             int iy, ix;
             iy = y / 100;
             ix = x / 100;
@@ -21,59 +21,59 @@ class Sub{
             // (2,3) when they are in bounds.
             if(y % 100 == 0 && x % 100 == 0){
                 if(iy > 0 && ix > 0){
-                    ristenRYX[finegrid_surroundsMeshIndex] = iy-1;
-                    finegrid_surroundsMeshIndex++;
-                    ristenRYX[finegrid_surroundsMeshIndex] = ix-1;
-                    finegrid_surroundsMeshIndex++;
+                    myx[n] = iy-1;
+                    n++;
+                    myx[n] = ix-1;
+                    n++;
                 }
                 if(iy < Sub.m_iMY && ix > 0){
-                    ristenRYX[finegrid_surroundsMeshIndex] = iy;
-                    finegrid_surroundsMeshIndex++;
-                    ristenRYX[finegrid_surroundsMeshIndex] = ix-1;
-                    finegrid_surroundsMeshIndex++;
+                    myx[n] = iy;
+                    n++;
+                    myx[n] = ix-1;
+                    n++;
                 }
                 if(iy > 0 && ix < Sub.m_iMX){
-                    ristenRYX[finegrid_surroundsMeshIndex] = iy-1;
-                    finegrid_surroundsMeshIndex++;
-                    ristenRYX[finegrid_surroundsMeshIndex] = ix;
-                    finegrid_surroundsMeshIndex++;
+                    myx[n] = iy-1;
+                    n++;
+                    myx[n] = ix;
+                    n++;
                 }
                 if(iy < Sub.m_iMY && ix < Sub.m_iMX){
-                    ristenRYX[finegrid_surroundsMeshIndex] = iy;
-                    finegrid_surroundsMeshIndex++;
-                    ristenRYX[finegrid_surroundsMeshIndex] = ix;
-                    finegrid_surroundsMeshIndex++;
+                    myx[n] = iy;
+                    n++;
+                    myx[n] = ix;
+                    n++;
                 }
             }else if(y % 100 == 0){
                 if(iy > 0){
-                    ristenRYX[finegrid_surroundsMeshIndex] = iy-1;
-                    finegrid_surroundsMeshIndex++;
-                    ristenRYX[finegrid_surroundsMeshIndex] = ix;
-                    finegrid_surroundsMeshIndex++;
+                    myx[n] = iy-1;
+                    n++;
+                    myx[n] = ix;
+                    n++;
                 }
                 if(iy < Sub.m_iMY){
-                    ristenRYX[finegrid_surroundsMeshIndex] = iy;
-                    finegrid_surroundsMeshIndex++;
-                    ristenRYX[finegrid_surroundsMeshIndex] = ix;
-                    finegrid_surroundsMeshIndex++;
+                    myx[n] = iy;
+                    n++;
+                    myx[n] = ix;
+                    n++;
                 }
             }else{
                 if(ix > 0 && x % 100 == 0){
-                    ristenRYX[finegrid_surroundsMeshIndex] = iy;
-                    finegrid_surroundsMeshIndex++;
-                    ristenRYX[finegrid_surroundsMeshIndex] = ix-1;
-                    finegrid_surroundsMeshIndex++;
+                    myx[n] = iy;
+                    n++;
+                    myx[n] = ix-1;
+                    n++;
                 }
                 if(ix < Sub.m_iMX){
-                    ristenRYX[finegrid_surroundsMeshIndex] = iy;
-                    finegrid_surroundsMeshIndex++;
-                    ristenRYX[finegrid_surroundsMeshIndex] = ix;
-                    finegrid_surroundsMeshIndex++;
+                    myx[n] = iy;
+                    n++;
+                    myx[n] = ix;
+                    n++;
                 }
             }
         // The array is trimmed to the pairs actually found, so its length is always even and may
         // be zero.
-        int[] v = TUJLib.arrayresize(ristenRYX, finegrid_surroundsMeshIndex);
+        int[] v = TUJLib.arrayresize(myx, n);
         return v;
     }
 }

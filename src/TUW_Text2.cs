@@ -39,7 +39,7 @@ class TUW_Text2 : TUW_Text{
         }
     }
     public static void  _wm_size_main(int n){
-        int h, i, j;
+        int vx, vw, vv;
         // Low 12 bits hold the value and bit 8192 selects font scaling over window scaling. With
         // font 48, a value of 6 gives 6*48/12 = 24; with window height 960, 6 gives 12.
         int vy = TUW_Text2.m_iaVY[n] & 4095;
@@ -48,25 +48,25 @@ class TUW_Text2 : TUW_Text{
         }else{
             TUW_Text.m_iaY[n] = vy * TUW_Text2.m_iRY / 480;
         }
-        j = TUW_Text2.m_iaVX[n] & 4095;
+        vx = TUW_Text2.m_iaVX[n] & 4095;
         if((TUW_Text2.m_iaVX[n] & 8192) != 0){
-            TUW_Text.m_iaX[n] = j * TUW_Text2.m_iFont / 12;
+            TUW_Text.m_iaX[n] = vx * TUW_Text2.m_iFont / 12;
         }else{
-            TUW_Text.m_iaX[n] = j * TUW_Text2.m_iRX / 480;
+            TUW_Text.m_iaX[n] = vx * TUW_Text2.m_iRX / 480;
         }
-        i = TUW_Text2.m_iaVW[n] & 4095;
+        vw = TUW_Text2.m_iaVW[n] & 4095;
         if((TUW_Text2.m_iaVW[n] & 8192) != 0){
-            TUW_Text.m_iaW[n] = i * TUW_Text2.m_iFont / 12;
+            TUW_Text.m_iaW[n] = vw * TUW_Text2.m_iFont / 12;
         }else{
             // Height follows window height and width follows window width, matching how the window
             // store scales W and V.
-            TUW_Text.m_iaW[n] = i * TUW_Text2.m_iRY / 480;
+            TUW_Text.m_iaW[n] = vw * TUW_Text2.m_iRY / 480;
         }
-        h = TUW_Text2.m_iaVV[n] & 4095;
+        vv = TUW_Text2.m_iaVV[n] & 4095;
         if((TUW_Text2.m_iaVV[n] & 8192) != 0){
-            TUW_Text.m_iaV[n] = h * TUW_Text2.m_iFont / 12;
+            TUW_Text.m_iaV[n] = vv * TUW_Text2.m_iFont / 12;
         }else{
-            TUW_Text.m_iaV[n] = h * TUW_Text2.m_iRX / 480;
+            TUW_Text.m_iaV[n] = vv * TUW_Text2.m_iRX / 480;
         }
     }
     /// <summary>

@@ -950,7 +950,7 @@ internal partial class MainCanvas {
 				m_iFY = m_swa [4];
 				m_iFX = m_swa [5];
 			} else {
-				putMsg (new J_String ((m_iCmdNow == 12 ? "Buy for " : "Sell for ") + (m_iCmdNow == 12 ? m_sqwCost : m_sqwCost * 95 / 100) + "?"), 0x7fffffff);
+				putMsg (new J_String ((m_iCmdNow == 12 ? "Buy for " : "Sell for ") + (m_iCmdNow == 12 ? m_sqwCost : m_sqwCost * 95 / 100) + "?"), int.MaxValue);
 				startWndYesNo ();
 			}
 			break;
@@ -1031,7 +1031,7 @@ internal partial class MainCanvas {
 				m_bPutTrainStC = 0;
 			}
 		} else if (r == 4) {
-			putMsg (new J_String ("Sell for " + getCostTrain (Train.m_Typ [ti], Train.m_rc [ti]) * 7 / 10 + "?"), 0x7fffffff);
+			putMsg (new J_String ("Sell for " + getCostTrain (Train.m_Typ [ti], Train.m_rc [ti]) * 7 / 10 + "?"), int.MaxValue);
 			startWndYesNo ();
 		}
 		if (r != 0) {

@@ -700,18 +700,16 @@ internal partial class MainCanvas : Canvas {
 					if (p == -1) {
 						Train.moveRail (a, st3);
 					} else {
-						byte st12;
 						sb = Bunki.isStraight (ia, getDiaTime ());
 						// When the first candidate is not straight ahead, the point setting is
 						// inverted so that "straight" still selects st3 relative to the train's
 						// heading.
 						if (t != 0) {
 							if (sb == 0) {
-								st12 = 1;
+								sb = 1;
 							} else {
-								st12 = 0;
+								sb = 0;
 							}
-							sb = st12;
 						}
 						if (sb != 0) {
 							Train.moveRail (a, st3);
@@ -740,13 +738,13 @@ internal partial class MainCanvas : Canvas {
 	public void trainGetOff (int n, int st) {
 		int i, p1, p2, st2, j;
 		for (i = 0;i < 16;i++) {
-			int ty = n * 16 + i;
-			p1 = Train.m_aPaH [ty];
-			p2 = Train.m_aPaO [ty];
+			int idx = n * 16 + i;
+			p1 = Train.m_aPaH [idx];
+			p2 = Train.m_aPaO [idx];
 			if (p1 + p2 == 0) {
 				break;
 			}
-			st2 = Train.m_aSS [ty];
+			st2 = Train.m_aSS [idx];
 			if (st == st2) {
 				Station.m_PDH [st2] -= p1;
 				if (0 > Station.m_PDH [st2]) {
@@ -764,8 +762,8 @@ internal partial class MainCanvas : Canvas {
 				}
 				p1_2 = trainGetOff_main (st, 0, p1);
 				p2_2 = trainGetOff_main (st, 1, p2);
-				Train.m_aPaH [ty] = (short) (Train.m_aPaH [ty] - p1_2);
-				Train.m_aPaO [ty] = (short) (Train.m_aPaO [ty] - p2_2);
+				Train.m_aPaH [idx] = (short) (Train.m_aPaH [idx] - p1_2);
+				Train.m_aPaO [idx] = (short) (Train.m_aPaO [idx] - p2_2);
 				Station.m_PTM [st2] += (p1_2 + p2_2);
 				Station.m_PTM [st] += (p1_2 + p2_2);
 				Station.m_PDH [st2] += p1_2;
@@ -779,7 +777,7 @@ internal partial class MainCanvas : Canvas {
 				Train.m_IncomeD [n] = Train.m_IncomeD [n] + dp * 300000;
 				Train.m_IncomeM [n] = Train.m_IncomeM [n] + dp * 300000;
 				Train.m_IncomeY [n] = Train.m_IncomeY [n] + dp * 300000;
-				if (Train.m_aPaH [ty] + Train.m_aPaO [ty] > 0) {
+				if (Train.m_aPaH [idx] + Train.m_aPaO [idx] > 0) {
 					continue;
 				}
 			}
@@ -2060,10 +2058,10 @@ internal partial class MainCanvas : Canvas {
 		int d;
 		d = getMapTyp (y, x);
 		if (d == -1) {
-			return 0x7fffffff;
+			return int.MaxValue;
 		}
 		if (d == 4 || isMapRoad (d) != 0 || d == 8 || d == 0) {
-			return 0x7fffffff;
+			return int.MaxValue;
 		}
 		if (d == 2 || d == 1) {
 			return 0;
@@ -2147,8 +2145,8 @@ internal partial class MainCanvas : Canvas {
 		nx2 = m_iFX - nx;
 		p1 = -1;
 		bs = -1;
-		e = 0x7fffffff;
-		h = 0x7fffffff;
+		e = int.MaxValue;
+		h = int.MaxValue;
 		for (int i = 0;bs < h && i < e;i++) {
 			fz = tz;
 			fy = ny2;
@@ -2159,7 +2157,7 @@ internal partial class MainCanvas : Canvas {
 			// tz is set to the int.MaxValue sentinel on the first elevated step. It is replaced by
 			// the existing track height if the start joins track, and reset to 0 afterwards.
 			if (i == 0 && gr != 32767) {
-				tz = 0x7fffffff;
+				tz = int.MaxValue;
 			}
 			if (p1 != -1) {
 				m_sqwCost += 500;
@@ -2228,7 +2226,7 @@ internal partial class MainCanvas : Canvas {
 			if (nx2 < 0) {
 				break;
 			}
-			if (tz == 0x7fffffff) {
+			if (tz == int.MaxValue) {
 				tz = 0;
 			}
 			m_sdwa [14] = tz;
@@ -4187,13 +4185,13 @@ internal partial class MainCanvas : Canvas {
 		default:
 			break;
 		}
-		int g;
+		int size;
 		if (1 > (m_iBlockSize / 6)) {
-			g = 1;
+			size = 1;
 		} else {
-			g = (m_iBlockSize / 6);
+			size = (m_iBlockSize / 6);
 		}
-		m_tug.m_g.fillRect (ia [1] - m_iBlockSize / 10, ia [0] - m_iBlockSize / 10, g, g);
+		m_tug.m_g.fillRect (ia [1] - m_iBlockSize / 10, ia [0] - m_iBlockSize / 10, size, size);
 	}
 
 	public void putRail3D (int fy, int fx, int ty, int tx, int c) {

@@ -59,7 +59,7 @@ internal partial class Station
     public static int integrate(int my, int mx)
     {
         int[] array = searchStIndexNeighbor(my, mx);
-        int min = 2147483647;
+        int min = int.MaxValue;
         for (int i = 0; i < array.Length; i++)
         {
             if (min > array[i])
@@ -216,7 +216,7 @@ internal partial class Station
             return st;
         }
         st = Form.searchStIndex(my, mx);
-        return st == -1 ? -1 : st;
+        return st;
     }
 
     public static int[] searchStIndexNeighbor(int my, int mx)

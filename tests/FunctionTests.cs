@@ -10,8 +10,8 @@ public class FunctionTests {
 	/// </summary>
 	static MainCanvas game () {
 		MainCanvas c = Game.canvas ();
-		Game.key (c, 0x100000);
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
+		Game.key (c, Play.Ok);
 		Assert.Equal (11, c.m_iState);
 		return c;
 	}
@@ -21,16 +21,16 @@ public class FunctionTests {
 	/// </summary>
 	static void pick (MainCanvas c, int wnd, int row) {
 		while (TUWnd2.m_ia2Pos [wnd] != row) {
-			Game.key (c, 0x80000);
+			Game.key (c, Play.Down);
 		}
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
 	}
 
 	/// <summary>
 	/// Cmd > Function > sub (0 Display, 1 Balance, 2 Font, 3 Other) > row.
 	/// </summary>
 	static void func (MainCanvas c, int sub, int wnd, int row) {
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
 		pick (c, c.m_iWndCmd, 4);
 		pick (c, c.m_iWndCFunc, sub);
 		pick (c, wnd, row);

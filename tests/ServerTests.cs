@@ -20,20 +20,20 @@ public class ServerTests {
 
 	static void row (MainCanvas c, int wnd, int r) {
 		while (TUWnd2.m_ia2Pos [wnd] != r) {
-			Game.key (c, 0x80000);
+			Game.key (c, Play.Down);
 		}
 	}
 
 	static void pick (MainCanvas c, int wnd, int r) {
 		row (c, wnd, r);
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
 	}
 
 	/// <summary>
 	/// Confirm on a text row asks for text; the input box's part (processIMEEvent) gives s.
 	/// </summary>
 	static unsafe void ask (MainCanvas c, string s) {
-		c.m_iKey = 0x100000;
+		c.m_iKey = Play.Ok;
 		c.frame (16);
 		c.m_iKey = 0;
 		Assert.Equal (1, MainCanvas.m_b2IME);
@@ -57,7 +57,7 @@ public class ServerTests {
 			c.Invalidated += (o, e) => m_iRepaints++;
 		}
 		int n = m_iRepaints;
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
 		Assert.Equal (state, c.m_iState);
 		Assert.Equal (msg, text (c.m_iWndMsg, 0));
 		Assert.True (m_iRepaints > n);
@@ -77,14 +77,14 @@ public class ServerTests {
 			Assert.Equal (5, c.m_iState);
 		}
 		if (id != null) {
-			Game.key (c, 0x20000);
-			Game.key (c, 0x20000);
+			Game.key (c, Play.Up);
+			Game.key (c, Play.Up);
 			ask (c, id);
-			Game.key (c, 0x80000);
+			Game.key (c, Play.Down);
 			ask (c, pass);
-			Game.key (c, 0x80000);
+			Game.key (c, Play.Down);
 		}
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
 	}
 
 	/// <summary>
@@ -115,7 +115,7 @@ public class ServerTests {
 			pick (c, c.m_iWndTitleSonotaB, 2);
 			gameEnd (c, 5000);
 			Assert.Equal (1, c.m_bYesNo);
-			Game.key (c, 0x100000);
+			Game.key (c, Play.Ok);
 			Assert.Equal (13, c.m_iState);
 			row (c, c.m_iWndEntryCmd, 0);
 			ask (c, "Nick");
@@ -181,7 +181,7 @@ public class ServerTests {
 	public void GameEndBranches () {
 		MainCanvas c = Game.canvas ();
 		gameEnd (c, 1);
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
 		pickShowsMessage (c, c.m_iWndEntryCmd, 1, 13, "Log in first");
 		// It shows on the entry screen, over a frame cleared white.
 		System.Drawing.Graphics.FromImage (c.m_g.m_bmp).Clear (System.Drawing.Color.White);
@@ -190,12 +190,12 @@ public class ServerTests {
 		pick (c, c.m_iWndEntryCmd, 2);
 		Assert.Equal (14, c.m_iState);
 		c.paint (c.m_g);
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
 		Assert.Equal (2, c.m_iState);
 		gameEnd (c, 0);
 		Assert.Equal (0, c.m_bYesNo);
 		Assert.Equal ("No record", text (c.m_iWndRank, 2));
-		Game.key (c, 0x100000);
+		Game.key (c, Play.Ok);
 		Assert.Equal (14, c.m_iState);
 	}
 
@@ -211,10 +211,10 @@ public class ServerTests {
 		pick (c, c.m_iWndTitleSonotaA, 0);
 		int id = TUWnd.getText (w, 0), pw = TUWnd.getText (w, 1);
 		int f0 = TUW_Text.m_iaFC [id], f1 = TUW_Text.m_iaFC [pw];
-		Game.key (c, 0x20000);
-		Game.key (c, 0x20000);
+		Game.key (c, Play.Up);
+		Game.key (c, Play.Up);
 		Assert.NotEqual (f0, TUW_Text.m_iaFC [id]);
-		Game.key (c, 0x200000);
+		Game.key (c, Play.Esc);
 		Assert.Equal (4, c.m_iState);
 		Assert.Equal (f0, TUW_Text.m_iaFC [id]);
 		Assert.Equal (f1, TUW_Text.m_iaFC [pw]);

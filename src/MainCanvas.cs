@@ -2987,7 +2987,7 @@ internal partial class MainCanvas : Canvas {
 		case 3:
 			TUWnd2.put (m_iWndBG);
 			TUWnd2.put (m_iWndTitleBG);
-			TUWnd.vi (m_iWndTitleLogin, 4, new J_String (LoginID));
+			TUWnd.setStringFit (m_iWndTitleLogin, 4, new J_String (LoginID));
 			J_String s = default (J_String);
 			toAsterString (ref s, LoginPass);
 			TUWnd.setString (m_iWndTitleLogin, 5, s);
@@ -3558,7 +3558,7 @@ internal partial class MainCanvas : Canvas {
 					if (j2 == -1) {
 						continue;
 					}
-					m_tug.vh (Station.getName (a, b), x, y2 - x2, 0xFFFF, 0xFFFF, 0x3355, 0x1DDEEFF);
+					m_tug.drawStringBox (Station.getName (a, b), x, y2 - x2, 0xFFFF, 0xFFFF, 0x3355, 0x1DDEEFF);
 				}
 			}
 			m_tug.setFont (getDJFont ());
@@ -4823,7 +4823,7 @@ internal partial class MainCanvas : Canvas {
 		}
 		m_bPutTrainStC = 1;
 		s = Station.getName (Form.m_st [fo]);
-		TUWnd.vi (m_iWndTrainStateC, 0, s);
+		TUWnd.setStringFit (m_iWndTrainStateC, 0, s);
 		TUWnd.m_iaX [m_iWndTrainStateC] = getWidth () - 2 - getFontSize () * s.length ();
 	}
 

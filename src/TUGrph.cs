@@ -65,7 +65,7 @@ internal class TUGrph {
 	/// margin on each side), filled with bc &amp; 0xFFFFFF when bc has bit 0x1000000; the text in
 	/// colour fc, centred in the box.
 	/// </summary>
-	public void vh (J_String s, int x, int y, int w, int h, int fc, int bc) {
+	public void drawStringBox (J_String s, int x, int y, int w, int h, int fc, int bc) {
 		if (m_g == null || s == null) {
 			return;
 		}

@@ -116,7 +116,7 @@ internal class TUWnd {
 	/// Sets the string of text i of window n and fits the text's width to it, as
 	/// TUWnd2.addText sizes a new text (6 font units a byte).
 	/// </summary>
-	public static void vi (int n, int i, J_String s) {
+	public static void setStringFit (int n, int i, J_String s) {
 		int t = getText (n, i);
 		if (t == -1) {
 			return;

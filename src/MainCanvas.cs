@@ -1727,11 +1727,11 @@ internal partial class MainCanvas : Canvas {
 			}
 		}
 		for (cnt2 = 0;cnt2 < 512;) {
-			int i4, m;
-			i4 = sy + RND_get (256);
-			m = sx + RND_get (256);
-			if (getMapTyp (i4, m) == 2) {
-				setMapTyp (i4, m, 3);
+			int cy, cx;
+			cy = sy + RND_get (256);
+			cx = sx + RND_get (256);
+			if (getMapTyp (cy, cx) == 2) {
+				setMapTyp (cy, cx, 3);
 				cnt2++;
 			}
 		}
@@ -1753,22 +1753,22 @@ internal partial class MainCanvas : Canvas {
 			y = sy + RND_get (256 - 12) + 6;
 			x = sx + RND_get (256 - 12) + 6;
 			for (i2 = 0;i2 < 6 && cnt < 256;i2++) {
-				int z, m3;
-				z = y + RND_get (5) - 2;
-				m3 = x + RND_get (5) - 2;
-				if (getMapTyp (z, m3) == 2) {
-					constructBuilding (z, m3, RND_get (5) / 4 + (9 + 0));
+				int cy, cx;
+				cy = y + RND_get (5) - 2;
+				cx = x + RND_get (5) - 2;
+				if (getMapTyp (cy, cx) == 2) {
+					constructBuilding (cy, cx, RND_get (5) / 4 + (9 + 0));
 					cnt++;
 					h++;
 				}
 			}
 			for (j = 0;j < 3 && cnt2 < 128;j++) {
-				int m5, n;
-				m5 = y + RND_get (3) - 1;
-				n = x + RND_get (3) - 1;
-				if (getMapTyp (m5, n) == 2) {
-					if (getMapTyp (m5 - 1, n) >= 9 || getMapTyp (m5 + 1, n) >= 9 || getMapTyp (m5, n - 1) >= 9 || getMapTyp (m5, n + 1) >= 9) {
-						constructBuilding (m5, n, RND_get (5) / 3 + 21);
+				int cy, cx;
+				cy = y + RND_get (3) - 1;
+				cx = x + RND_get (3) - 1;
+				if (getMapTyp (cy, cx) == 2) {
+					if (getMapTyp (cy - 1, cx) >= 9 || getMapTyp (cy + 1, cx) >= 9 || getMapTyp (cy, cx - 1) >= 9 || getMapTyp (cy, cx + 1) >= 9) {
+						constructBuilding (cy, cx, RND_get (5) / 3 + 21);
 						cnt2++;
 						h++;
 					}
@@ -1867,7 +1867,7 @@ internal partial class MainCanvas : Canvas {
 	/******** 自然処理 ********/
 	public void develop () {
 		int a, b, c, d;
-		int x, y, z, j, jx3, k, o, c0, h, i;
+		int dy, dx, z, j, road, k, o, yx, h, i;
 		for (j = 0;j < Station.size ();j++) {
 			if (Station.m_Y [j] == -1) {
 				continue;
@@ -1885,10 +1885,10 @@ internal partial class MainCanvas : Canvas {
 			if (b < 5) {
 				continue;
 			}
-			x = RND_get (i) * RND_get (i) / 2048 * (RND_get (2) * 2 - 1);
-			c = x + Station.m_Y [j];
-			y = RND_get (i) * RND_get (i) / 2048 * (RND_get (2) * 2 - 1);
-			d = y + Station.m_X [j];
+			dy = RND_get (i) * RND_get (i) / 2048 * (RND_get (2) * 2 - 1);
+			c = dy + Station.m_Y [j];
+			dx = RND_get (i) * RND_get (i) / 2048 * (RND_get (2) * 2 - 1);
+			d = dx + Station.m_X [j];
 			z = eviction (c, d);
 			if (o == 1) {
 				if (getMapTyp (c - 1, d) >= 21) {
@@ -1916,12 +1916,12 @@ internal partial class MainCanvas : Canvas {
 					b = b * 2;
 				}
 			}
-			jx3 = 0x5 / (getRoadNeighbor (c, d) + 1);
+			road = 0x5 / (getRoadNeighbor (c, d) + 1);
 			// The cap keeps b * 500 + b * 250 under int.MaxValue: 2 863 311 * 750 = 2 147 483 250.
 			if (b > 2863311) {
 				b = 2863311;
 			}
-			h = Math.sqrt (Math.sqrt (RND_get (b * 500) + b * 250)) / (abs (x) * jx3 + 5 + abs (y) * jx3) - z + k;
+			h = Math.sqrt (Math.sqrt (RND_get (b * 500) + b * 250)) / (abs (dy) * road + 5 + abs (dx) * road) - z + k;
 			if (h < 1 || h < z && getMapTyp (c, d) != 3) {
 				continue;
 			}
@@ -1937,33 +1937,33 @@ internal partial class MainCanvas : Canvas {
 		}
 		for (a = 0;a < m_swa [0] / 8;a++) {
 			for (b = 0;b < m_swa [1] / 8;b++) {
-				int s2, d2, v2, q2;
-				c0 = RndMap [m_sdwa [19]];
-				s2 = a * 8 + c0 / 8;
-				d2 = b * 8 + c0 % 8;
-				c0 = s2 * m_swa [1] + d2;
-				if (m_sbaMapTyp [c0] == 8) {
-					if (StBuild.size () <= m_sdwaMapIdx [c0]) {
+				int my, mx, lv, t;
+				yx = RndMap [m_sdwa [19]];
+				my = a * 8 + yx / 8;
+				mx = b * 8 + yx % 8;
+				yx = my * m_swa [1] + mx;
+				if (m_sbaMapTyp [yx] == 8) {
+					if (StBuild.size () <= m_sdwaMapIdx [yx]) {
 						continue;
 					}
-					int smb = StBuild.m_st [m_sdwaMapIdx [c0]];
-					if (m_sbaMapVal [c0] < Math.sqrt (Station.m_PLM [smb]) && m_sbaMapVal [c0] < 127) {
-						addMapVal (c0, 1);
+					int st = StBuild.m_st [m_sdwaMapIdx [yx]];
+					if (m_sbaMapVal [yx] < Math.sqrt (Station.m_PLM [st]) && m_sbaMapVal [yx] < 127) {
+						addMapVal (yx, 1);
 					} else {
-						addMapVal (c0, -1);
+						addMapVal (yx, -1);
 					}
 				} else {
-					v2 = searchNeiLandVal (c0) - 1;
-					if (isMapRoad (m_sbaMapTyp [c0]) == 0) {
-						v2--;
+					lv = searchNeiLandVal (yx) - 1;
+					if (isMapRoad (m_sbaMapTyp [yx]) == 0) {
+						lv--;
 					}
-					if (m_sbaMapVal [c0] < v2) {
-						setMapVal (c0, v2);
+					if (m_sbaMapVal [yx] < lv) {
+						setMapVal (yx, lv);
 					}
-					if (m_sbaMapVal [c0] > 1) {
-						q2 = getRoadExtends (c0);
-						if (q2 != -1) {
-							setMapTyp (s2, d2, q2);
+					if (m_sbaMapVal [yx] > 1) {
+						t = getRoadExtends (yx);
+						if (t != -1) {
+							setMapTyp (my, mx, t);
 						}
 					}
 				}
@@ -4576,63 +4576,63 @@ internal partial class MainCanvas : Canvas {
 
 	/******** 旅行者操作 ********/
 	public void takeTrain (int n) {
-		int i, j, n3, n4;
-		n3 = Train.searchTakeIndex (n);
-		if (n3 == -1) {
+		int i, j, idx, st;
+		idx = Train.searchTakeIndex (n);
+		if (idx == -1) {
 			return;
 		}
 		// Parsed as (capacity - taken) << 3, because the shift binds looser than the subtraction.
-		int n2 = Train.getCapacity (n) - (Train.getTakeP (n)) << 3;
-		n3 += n * 16;
-		n4 = Train.searchStIndex (n);
-		if (n4 == -1) {
+		int room = Train.getCapacity (n) - (Train.getTakeP (n)) << 3;
+		idx += n * 16;
+		st = Train.searchStIndex (n);
+		if (st == -1) {
 			return;
 		}
-		int y = Station.m_Y [n4];
-		int x = Station.m_X [n4];
+		int y = Station.m_Y [st];
+		int x = Station.m_X [st];
 		{
-			int tset = 0;
-			int tset2 = 0;
-			int k3, k4, k5;
-			Train.m_aSS [n3] = ((sbyte) n4);
+			int p1 = 0;
+			int p2 = 0;
+			int dx, rest, p;
+			Train.m_aSS [idx] = ((sbyte) st);
 			for (i = 1;i < 16;i++) {
 				for (j = -i;j <= i;j++) {
-					k3 = abs (j) - i;
-					k5 = takeTrain_main (y + j, x + k3, i, 0);
-					k4 = n2 - tset2 - tset;
-					if (k4 < k5) {
-						tset += k4;
+					dx = abs (j) - i;
+					p = takeTrain_main (y + j, x + dx, i, 0);
+					rest = room - p2 - p1;
+					if (rest < p) {
+						p1 += rest;
 						break;
 					}
-					tset += k5;
-					k5 = takeTrain_main (y + j, x + k3, i, 1);
-					k4 = n2 - tset2 - tset;
-					if (k4 < k5) {
-						tset2 += k4;
+					p1 += p;
+					p = takeTrain_main (y + j, x + dx, i, 1);
+					rest = room - p2 - p1;
+					if (rest < p) {
+						p2 += rest;
 						break;
 					}
-					tset2 += k5;
-					if (k3 == 0) {
+					p2 += p;
+					if (dx == 0) {
 						continue;
 					}
-					k5 = takeTrain_main (y + j, x - k3, i, 0);
-					k4 = n2 - tset2 - tset;
-					if (k4 < k5) {
-						tset += k4;
+					p = takeTrain_main (y + j, x - dx, i, 0);
+					rest = room - p2 - p1;
+					if (rest < p) {
+						p1 += rest;
 						break;
 					}
-					tset += k5;
-					k5 = takeTrain_main (y + j, x - k3, i, 1);
-					k4 = n2 - tset2 - tset;
-					if (k4 < k5) {
-						tset2 += k4;
+					p1 += p;
+					p = takeTrain_main (y + j, x - dx, i, 1);
+					rest = room - p2 - p1;
+					if (rest < p) {
+						p2 += rest;
 						break;
 					}
-					tset2 += k5;
+					p2 += p;
 				}
 			}
-			Train.m_aPaH [n3] = ((short) (tset >> 3));
-			Train.m_aPaO [n3] = ((short) (tset2 >> 3));
+			Train.m_aPaH [idx] = ((short) (p1 >> 3));
+			Train.m_aPaO [idx] = ((short) (p2 >> 3));
 		}
 	}
 
